@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using Google.Apis.Sheets.v4.Data;
+using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource;
+using RenlaTo.Commands.GoogleWorkspace.Library;
+using RenlaTo.Commands.GoogleWorkspace.Library.BaseClass.Sheets;
+using RenlaTo.Core.Interfaces;
+using RenlaTo.Core.Model.ApplicationModel;
+using RenlaTo.Core.Utilities.CommonUtilities;
+
+namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
+{
+    [Serializable]
+    [Category("Google Workspace Commands\\Sheets\\Column")]
+    [Description("\"This command deletes all empty Columns from a given range in an Sheets Sheet.")]
+    public class SheetsDeleteEmptyColumnsCommand : SheetsRangeCommand
+    {
+        public SheetsDeleteEmptyColumnsCommand()
+        {
+            CommandName = "SheetsDeleteEmptyColumnsCommand";
+            SelectionName = "Sheets Delete Empty Columns";
+            CommandEnabled = true;
+        }
+
+        public async override Task RunCommand(object sender)
+        {
+            var engine = (IAutomationEngineInstance)sender;
+
+            var vSheetsInstance = (OBAppInstance)await v_InstanceName.EvaluateCode(engine);
+            OBSheetsInstance sheetsInstance = (OBSheetsInstance)vSheetsInstance.Value;
+
+            string sheetName = (string)await v_SheetName.EvaluateCode(engine);
+            string rangeValue = (string)await v_Range.EvaluateCode(engine);
+
+            Spreadsheet googleSpreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
+            string range = SheetsHelper.ValidateRange(sheetName, rangeValue);
+            var sheetId = SheetsHelper.GetSheetId(googleSpreadsheet, sheetName);
+
+            GetRequest.ValueRenderOptionEnum valueOutputOption = GetRequest.ValueRenderOptionEnum.FORMATTEDVALUE;
+            GetRequest.DateTimeRenderOptionEnum dateTimeOutputOption = GetRequest.DateTimeRenderOptionEnum.SERIALNUMBER;
+            var valueRequest = sheetsInstance.Service.Spreadsheets.Values.Get(
+                googleSpreadsheet.SpreadsheetId, range);
+            valueRequest.ValueRenderOption = (GetRequest.ValueRenderOptionEnum?)valueOutputOption;
+            valueRequest.DateTimeRenderOption = (GetRequest.DateTimeRenderOptionEnum?)dateTimeOutputOption;
+            valueRequest.MajorDimension = GetRequest.MajorDimensionEnum.COLUMNS;
+
+            var values = valueRequest.Execute();
+
+            //Iterate through the results
+            var columnIndicies = new List<int>();
+            // Counts columns, not rows, since values were read with COLUMNS as the major
+            // dimension.
+            int row = 0;
+            foreach (var item in values.Values)
+            {
+                // A column with no values in the range comes back as an empty list.
+                if (item.Count == 0)
+                {
+                    columnIndicies.Add(row);
+                }
+                row++;
+            }
+
+            // Remove them in reverse so they don't effect eachother's column indeces
+            columnIndicies.Reverse();
+            // One delete request per column; descending order keeps the remaining indices valid.
+            // Indices count from the start of the fetched values, so they match sheet columns when
+            // the range begins at column A.
+            foreach (int columnIndex in columnIndicies)
+            {
+                DimensionRange columnsDimensionRange = new DimensionRange()
+                {
+                    SheetId = sheetId,
+                    Dimension = "COLUMNS",
+                    StartIndex = columnIndex,
+                    EndIndex = columnIndex + 1
+                };
+
+                DeleteDimensionRequest delcolumns = new DeleteDimensionRequest
+                {
+                    Range = columnsDimensionRange
+                };
+
+                var deleteColumnsRequest = new Request
+                {
+                    DeleteDimension = delcolumns
+                };
+                SheetsHelper.UpdateSpreadsheetRequest(deleteColumnsRequest, sheetsInstance.Service, googleSpreadsheet);
+            }
+        }
+
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+        }
+
+        public override string GetDisplayValue()
+        {
+            return base.GetDisplayValue() + $" [Sheet '{v_SheetName}' - Range '{v_Range}' - Instance Name '{v_InstanceName}']";
+        }
+    }
+}

@@ -1,0 +1,126 @@
+using Google.Apis.Slides.v1.Data;
+using Newtonsoft.Json;
+using RenlaTo.Commands.GoogleWorkspace.Library;
+using RenlaTo.Core.Attributes.PropertyAttributes;
+using RenlaTo.Core.Command;
+using RenlaTo.Core.Enums;
+using RenlaTo.Core.Interfaces;
+using RenlaTo.Core.Model.ApplicationModel;
+using RenlaTo.Core.Utilities.CommonUtilities;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
+{
+    /// <summary>
+    /// Deletes every page element on one slide while keeping the slide itself.
+    /// </summary>
+    [Serializable]
+    [Category("Google Workspace Commands\\Slides\\Slide")]
+    [Description("This command clears a Google Slide.")]
+    public class SlidesClearSlideCommand : ScriptCommand, ISlidesCommand
+    {
+        [Required]
+        [DisplayName("Slides Instance Name")]
+        [Description("Enter the unique instance that was specified in the **Create Session** command.")]
+        [SampleUsage("MyDocsInstance")]
+        [Remarks("Failure to enter the correct instance or failure to first call the **Create Session** command will cause an error.")]
+        [Editor("VariableHelper", typeof(UIHelperType))]
+        [CompatibleTypes(new Type[] { typeof(OBAppInstance) })]
+        public string v_InstanceName { get; set; }
+
+        [Required]
+        [DisplayName("Slide Location")]
+        [SelectionOption("First")]
+        [SelectionOption("Last")]
+        [SelectionOption("Index")]
+        [Description("Indicate the position of the slide to clear.")]
+        [SampleUsage("")]
+        [Remarks("")]
+        public string v_SlideLocation { get; set; }
+
+        [Required]
+        [DisplayName("Slide Index")]
+        [Description("Enter the index of the slide to Clear.")]
+        [SampleUsage("0 || vSlideIndex")]
+        [Remarks("")]
+        [Editor("VariableHelper", typeof(UIHelperType))]
+        [CompatibleTypes(new Type[] { typeof(int) })]
+        public string v_SlideIndex { get; set; }
+
+        public SlidesClearSlideCommand()
+        {
+            CommandName = "SlidesClearSlideCommand";
+            SelectionName = "Slides Clear Slide";
+            CommandEnabled = true;
+            CommandIcon = Properties.Resources.command_slides;
+
+            v_SlideLocation = "Last";
+        }
+
+        public async override Task RunCommand(object sender)
+        {
+            var engine = (IAutomationEngineInstance)sender;
+
+            var slidesInstance = (OBSlidesInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
+
+            // Re-reads the presentation so the slide and element list match its current state.
+            var presentation = slidesInstance.Service.Presentations.Get(slidesInstance.GooglePresentation.PresentationId).Execute();
+
+            IList<Page> presentationSlides = presentation.Slides;
+            // An empty presentation has no slide to clear, and "Last" would otherwise compute
+            // index -1.
+            if(presentationSlides.Count() == 0)
+                throw new System.Exception("No slide found in the presentation to perform action, please use Add Slide Command to add a slide.");
+
+            int index;
+            switch (v_SlideLocation)
+            {
+                case "First":
+                    index = 0;
+                    break;
+                case "Last":
+                    // "Last" is the final existing slide, so for 3 slides the index is 2, unlike
+                    // adding where it is 3.
+                    index = presentationSlides.Count - 1;
+                    break;
+                default:
+                    // The index is zero-based into the current slides; a value outside 0 to
+                    // Count-1 throws when the slide is looked up.
+                    index = (int)await v_SlideIndex.EvaluateCode(engine);
+                    break;
+            }
+
+            IList<PageElement> slidePageElements = presentationSlides[index].PageElements;
+            List<Request> requests = new List<Request>();
+            // One delete request per element, all sent together in one update.
+            foreach (var pageElement in slidePageElements)
+            {
+                DeleteObjectRequest requestDeleteObject = new DeleteObjectRequest();
+                requestDeleteObject.ObjectId = pageElement.ObjectId;
+
+                Request request = new Request();
+                request.DeleteObject = requestDeleteObject;
+                requests.Add(request);
+            }
+
+            // A slide with no elements produces an empty request list here.
+            SlidesHelper.UpdatePresentationRequest(requests, slidesInstance.Service, slidesInstance.GooglePresentation);
+        }
+
+        public override string GetDisplayValue()
+        {
+            return base.GetDisplayValue() + $" [Slide Location '{v_SlideLocation}{(v_SlideLocation == "Index" ? " - " + v_SlideIndex : "")}' - Instance Name '{v_InstanceName}']";
+        }
+        public override void Shown()
+        {
+            base.Shown();
+            SlidesHelper.SlideLocation_SelectedIndexChanged(null, null, this);
+        }
+        private void SlideLocation_SelectedIndexChanged(object s, EventArgs e) { SlidesHelper.SlideLocation_SelectedIndexChanged(s, e, this); }
+    }
+}
