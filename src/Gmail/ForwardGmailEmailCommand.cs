@@ -17,6 +17,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Message = Google.Apis.Gmail.v1.Data.Message;
 
 namespace RenlaTo.Commands.GoogleWorkspace.Gmail
 {

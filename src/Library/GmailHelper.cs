@@ -5,6 +5,7 @@ using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System.IO;
 using System.Text;
+using MessagePart = Google.Apis.Gmail.v1.Data.MessagePart;
 
 namespace RenlaTo.Commands.GoogleWorkspace.Library
 {
@@ -99,7 +100,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
         private static string GetAttachmentPath(string outputDir, string fileName)
         {
             var baseDir = Path.GetFullPath(string.IsNullOrEmpty(outputDir) ? "." : outputDir);
-            var prefix = Path.EndsInDirectorySeparator(baseDir) ? baseDir : baseDir + Path.DirectorySeparatorChar;
+            var prefix = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
             var fullPath = Path.GetFullPath(Path.Combine(baseDir, Path.GetFileName(fileName)));
             if (!fullPath.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                 throw new InvalidOperationException($"Attachment name '{fileName}' does not resolve to a file inside '{outputDir}'.");
@@ -116,17 +117,11 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
             data = base64Test.Replace("-", "+");
             data = data.Replace("_", "/");
             data = data.Replace(" ", "+");
-            data = data.Replace("=", "+");
+            data = data.TrimEnd('=');
             // Length not divisible by 4 is padded with "=" up to the next multiple, so a
             // 6-character string gets two "=".
             if ((data.Length % 4) > 0)
                 data = data + new string('=', 4 - data.Length % 4);
-            else if ((data.Length % 4) == 0)
-            {
-                data = data.Substring(0, data.Length - 1);
-                if ((data.Length % 4) > 0)
-                    data = data + new string('+', 4 - data.Length % 4);
-            }
             var encodedDataAsBytes = System.Convert.FromBase64String(data);
             return Encoding.UTF8.GetString(encodedDataAsBytes);
         }
@@ -141,15 +136,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
             data = base64Test.Replace("-", "+");
             data = data.Replace("_", "/");
             data = data.Replace(" ", "+");
-            data = data.Replace("=", "+");
+            data = data.TrimEnd('=');
             if ((data.Length % 4) > 0)
                 data = data + new string('=', 4 - data.Length % 4);
-            else if ((data.Length % 4) == 0)
-            {
-                data = data.Substring(0, data.Length - 1);
-                if ((data.Length % 4) > 0)
-                    data = data + new string('+', 4 - data.Length % 4);
-            }
             var encodedDataAsBytes = System.Convert.FromBase64String(data);
             return encodedDataAsBytes;
         }

@@ -2,7 +2,6 @@ using Google.Apis.Auth.OAuth2;
 using Google.Apis.Gmail.v1;
 using Google.Apis.Services;
 using Google.Apis.Util.Store;
-using RenlaTo.Commands.GoogleWorkspace.Library.Forms;
 using RenlaTo.Core.Enums;
 using RenlaTo.Core.Utilities.CommonUtilities;
 

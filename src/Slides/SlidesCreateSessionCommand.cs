@@ -9,6 +9,7 @@ using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Model.ApplicationModel;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System;
+using System.Windows.Forms;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Threading.Tasks;
@@ -124,6 +125,16 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides
             // The new instance name is both the stored instance's name and the variable it is
             // written to.
             await new OBAppInstance(v_InstanceName1, googleSlides).SetVariableValue(engine, v_InstanceName1);
+        }
+
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName1), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_NewOpenPresentation), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += NewOpenPresentation_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_FileItem), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_PresentationName), this, editor);
         }
 
         public override string GetDisplayValue()

@@ -1,15 +1,14 @@
 using System;
+using System.Windows.Forms;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using RenlaTo.Commands.GoogleWorkspace.Library;
 using RenlaTo.Commands.GoogleWorkspace.Library.BaseClass.Sheets;
-using RenlaTo.Commands.GoogleWorkspace.Library.UI;
 using RenlaTo.Core.Attributes.PropertyAttributes;
 using RenlaTo.Core.Command;
 using RenlaTo.Core.Enums;
 using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Model.ApplicationModel;
-using RenlaTo.Core.Properties;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using Google.Apis.Sheets.v4;
 using Google.Apis.Sheets.v4.Data;
@@ -287,6 +286,19 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             };
 
             SheetsHelper.UpdateSpreadsheetRequest(alignmentFormatRequest, sheetsInstance.Service, googleSheetsFile);
+        }
+
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_DataType), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += DataType_SelectedIndexChanged;
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_ThousandsSeparator), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_DecimalNumbers), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_DateFormat), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_TimeFormat), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_CustomFormat), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_Alignment), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_Font), this, editor, FontFamily.Families.Select(f => f.Name).ToArray());
         }
 
         public override string GetDisplayValue()

@@ -78,7 +78,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Sheet
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
         {
             base.Render(editor, commandControls);
-
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName), this, editor);
             commandControls.CreateDefaultOutputGroupFor("v_OutputUserVariableName", this, editor);
         }
 

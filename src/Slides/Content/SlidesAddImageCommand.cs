@@ -211,6 +211,20 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
             }
         }
 
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideOptions), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += SlideOptions_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_SlideId), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideLocation), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += SlideLocation_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_SlideIndex), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_TranslateX), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_TranslateY), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_ImageUrl), this, editor);
+            commandControls.CreateDefaultOutputGroupFor(nameof(v_OutputUserVariableName), this, editor);
+        }
+
         public override string GetDisplayValue()
         {
             return base.GetDisplayValue() + $" [Slide Options '{v_SlideOptions}' - Image Url '{v_ImageUrl}' - Instance Name '{v_InstanceName}']";

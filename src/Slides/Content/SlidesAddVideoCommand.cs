@@ -6,7 +6,6 @@ using RenlaTo.Core.Command;
 using RenlaTo.Core.Enums;
 using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Model.ApplicationModel;
-using RenlaTo.Core.UI.Forms;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System;
 using System.ComponentModel;
@@ -230,6 +229,21 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
             //assign output
             if (!string.IsNullOrEmpty(v_OutputUserVariableName))
                 await ((object)objectId).SetVariableValue(engine, v_OutputUserVariableName);
+        }
+
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideOptions), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += SlideOptions_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_SlideId), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideLocation), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += SlideLocation_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_SlideIndex), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_TranslateX), this, editor);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_TranslateY), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_Source), this, editor, new[] { "DRIVE", "YOUTUBE" });
+            commandControls.CreateDefaultInputGroupFor(nameof(v_VideoId), this, editor);
+            commandControls.CreateDefaultOutputGroupFor(nameof(v_OutputUserVariableName), this, editor);
         }
 
         public override string GetDisplayValue()

@@ -6,7 +6,6 @@ using RenlaTo.Core.Command;
 using RenlaTo.Core.Enums;
 using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Model.ApplicationModel;
-using RenlaTo.Core.UI.Forms;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System;
 using System.ComponentModel;

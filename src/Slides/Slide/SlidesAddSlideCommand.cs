@@ -6,9 +6,9 @@ using RenlaTo.Core.Command;
 using RenlaTo.Core.Enums;
 using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Model.ApplicationModel;
-using RenlaTo.Core.Properties;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System;
+using System.Windows.Forms;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
@@ -136,6 +136,16 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
             {
                 await objectId.SetVariableValue(engine, v_OutputUserVariableName);
             }
+        }
+
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideLocation), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += SlideLocation_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_SlideIndex), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideLayout), this, editor, Enum.GetValues(typeof(SlidesHelper.PredefinedLayout)));
+            commandControls.CreateDefaultOutputGroupFor(nameof(v_OutputUserVariableName), this, editor);
         }
 
         public override string GetDisplayValue()

@@ -8,6 +8,7 @@ using RenlaTo.Core.Interfaces;
 using RenlaTo.Core.Model.ApplicationModel;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System;
+using System.Windows.Forms;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
@@ -101,6 +102,14 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
             request.DeleteObject = requestDeleteObject;
 
             SlidesHelper.UpdatePresentationRequest(request, slidesInstance.Service, slidesInstance.GooglePresentation);
+        }
+
+        public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)
+        {
+            base.Render(editor, commandControls);
+            commandControls.CreateDefaultInputGroupFor(nameof(v_InstanceName), this, editor);
+            commandControls.CreateDefaultDropdownGroupFor(nameof(v_SlideLocation), this, editor).OfType<ComboBox>().First().SelectedIndexChanged += SlideLocation_SelectedIndexChanged;
+            commandControls.CreateDefaultInputGroupFor(nameof(v_SlideIndex), this, editor);
         }
 
         public override string GetDisplayValue()
