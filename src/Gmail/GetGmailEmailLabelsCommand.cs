@@ -80,9 +80,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
             // fails.
             var message = gmailService.Users.Messages.Get("me", vMimeMessage.MessageId).Execute();
 
-            // A new list is made from LabelIds before it is stored; if Gmail returns a message
-            // with no labels, LabelIds is null and this constructor throws.
-            await new List<string>(message.LabelIds).SetVariableValue(engine, v_OutputUserVariableName);
+            // A new list is made from LabelIds before it is stored; Gmail leaves LabelIds out (null)
+            // for a message with no labels, which gives an empty list.
+            await new List<string>(message.LabelIds ?? new List<string>()).SetVariableValue(engine, v_OutputUserVariableName);
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

@@ -70,7 +70,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
             {
                 List<string> fileNames = new List<string>();
                 var email = service.Users.Messages.Get("me", messageId).Execute();
-                var parts = email.Payload.Parts;
+                // A single-part message has no Parts, and so no attachments to save.
+                var parts = email.Payload.Parts ?? new List<MessagePart>();
 
                 foreach (var part in parts)
                 {

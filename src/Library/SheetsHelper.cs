@@ -95,8 +95,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
         }
 
         /// <summary>
-        /// Builds a DataTable from rows of values. With "Yes" the first row names the columns;
-        /// rows shorter than the widest row are filled with empty cells.
+        /// Builds a DataTable from rows of values. With "Yes" the first row names the columns (a
+        /// repeated or empty name gets a default one); rows shorter than the widest row are filled
+        /// with empty cells.
         /// </summary>
         public static DataTable GetRangeToDataTable(List<List<object>> values, string addHeaders)
         {
@@ -107,7 +108,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
             bool headers = addHeaders == "Yes";
             int columnCount = values.Max(row => row.Count);
             for (int i = 0; i < columnCount; i++)
-                dataTable.Columns.Add(headers && i < values[0].Count ? values[0][i]?.ToString() : null);
+                dataTable.Columns.Add(headers && i < values[0].Count && !dataTable.Columns.Contains(values[0][i]?.ToString()) ? values[0][i]?.ToString() : null);
 
             foreach (var row in values.Skip(headers ? 1 : 0))
             {
@@ -121,15 +122,15 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
 
         /// <summary>
         /// The zero-based sheet row indexes of the duplicate rows between startRow and endRow (the
-        /// table's first row is sheet row startRow), comparing the given column letter of the table
-        /// or, when it is empty, whole rows. "Keep First" keeps the first of each group, any other
-        /// value the last. The indexes come from the bottom up, so deleting them one by one keeps
-        /// the rest valid.
+        /// table's first row is sheet row startRow), comparing the given sheet column letter (the
+        /// table's first column is sheet column number startColumn) or, when it is empty, whole rows.
+        /// "Keep First" keeps the first of each group, any other value the last. The indexes come
+        /// from the bottom up, so deleting them one by one keeps the rest valid.
         /// </summary>
-        public static List<int> GetDuplicateRowsIndex(DataTable dataTable, string columnLetter, string keepRows, int startRow, int endRow)
+        public static List<int> GetDuplicateRowsIndex(DataTable dataTable, string columnLetter, string keepRows, int startRow, int endRow, int startColumn = 1)
         {
             int rowCount = Math.Min(dataTable.Rows.Count, endRow - startRow + 1);
-            int column = string.IsNullOrEmpty(columnLetter) ? -1 : NumberFromSheetsColumn(columnLetter) - 1;
+            int column = string.IsNullOrEmpty(columnLetter) ? -1 : NumberFromSheetsColumn(columnLetter) - startColumn;
             var rows = Enumerable.Range(0, Math.Max(rowCount, 0));
             if (keepRows != "Keep First")
                 rows = rows.Reverse();

@@ -51,12 +51,15 @@ namespace Google.Apis.Slides.v1
             ["NUMBERED_ZERODIGIT_ALPHA_ROMAN"] = "ZERODIGIT.",
         };
 
-        static readonly Regex ObjectIdPattern = new Regex(@"^[a-zA-Z_][a-zA-Z0-9_\-:]{4,49}$");
+        static readonly Regex ObjectIdPattern = new Regex(@"^[a-zA-Z0-9_][a-zA-Z0-9_\-:]{4,49}$");
 
         public static Presentation Load(string presentationId)
         {
             var p = StubData.Load<Presentation>(Service, PresentationsResource.Kind, presentationId);
             if (p.PresentationId == null) p.PresentationId = presentationId;
+            // A file written without "slides" or "pageElements" reads back with empty lists, as stored ones do.
+            foreach (var slide in Slides(p))
+                if (slide.PageElements == null) slide.PageElements = new List<PageElement>();
             return p;
         }
 
@@ -291,7 +294,7 @@ namespace Google.Apis.Slides.v1
         {
             if (string.IsNullOrEmpty(objectId)) return "g" + StubData.NewId();
             if (!ObjectIdPattern.IsMatch(objectId))
-                throw StubData.BadRequest(Service, where + $"The object ID ({objectId}) should be 5 to 50 characters of [a-zA-Z0-9_-:], starting with a letter or an underscore.");
+                throw StubData.BadRequest(Service, where + $"The object ID ({objectId}) should be 5 to 50 characters of [a-zA-Z0-9_-:], starting with a letter, a digit or an underscore.");
             var taken = Slides(p).Any(s => s.ObjectId == objectId || (s.PageElements ?? new List<PageElement>()).Any(e => e.ObjectId == objectId));
             if (taken)
                 throw StubData.BadRequest(Service, where + $"The object ID ({objectId}) should be unique among all pages and page elements.");

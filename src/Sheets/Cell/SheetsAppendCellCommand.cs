@@ -89,7 +89,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
 
         public override string GetDisplayValue()
         {
-            return base.GetDisplayValue() + $" [Sheet '{v_SheetName} - Cell Value '{v_TextToSet}' - Instance Name '{v_InstanceName}']";
+            return base.GetDisplayValue() + $" [Sheet '{v_SheetName}' - Cell Value '{v_TextToSet}' - Instance Name '{v_InstanceName}']";
         }
     }
 }

@@ -56,13 +56,12 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
             // top-left cell's color.
             var color = result.Sheets[0].Data[0].RowData[0].Values[0].EffectiveFormat.BackgroundColor;
 
-            // Missing channels become 0. The channels are cast straight to int; the API gives them
-            // as fractions from 0 to 1, so 1.0 becomes 1 and anything below 1 becomes 0, not a
-            // 0-255 value.
-            await VariableMethods.SetVariableValue(Color.FromArgb((int)(color.Alpha.HasValue ? (int)color.Alpha.Value : 0),
-                                                                  (int)(color.Red.HasValue ? (int)color.Red.Value : 0),
-                                                                  (int)(color.Green.HasValue ? (int)color.Green.Value : 0),
-                                                                  (int)(color.Blue.HasValue ? (int)color.Blue.Value : 0)), engine, v_OutputUserVariableName);
+            // The API gives the channels as fractions from 0 to 1; each is scaled to 0-255. Missing
+            // colour channels become 0, and a missing alpha means opaque (255), as the API defines it.
+            await VariableMethods.SetVariableValue(Color.FromArgb((int)Math.Round((color.Alpha ?? 1) * 255),
+                                                                  (int)Math.Round((color.Red ?? 0) * 255),
+                                                                  (int)Math.Round((color.Green ?? 0) * 255),
+                                                                  (int)Math.Round((color.Blue ?? 0) * 255)), engine, v_OutputUserVariableName);
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

@@ -56,8 +56,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
             var resultValueRange = SheetsHelper.GetValuesRequest(instance.Service, googleSpreadsheet.SpreadsheetId, range, SpreadsheetsResource.ValuesResource.GetRequest.MajorDimensionEnum.ROWS);
             // The values are serialized to JSON and then every character outside a-z, A-Z, 0-9,
             // underscore and dot is removed, so [["Hello, World"]] becomes "HelloWorld" and a
-            // value like "-3.5" loses its sign. An empty cell yields an empty string.
-            var cleanResult = Regex.Replace(Newtonsoft.Json.JsonConvert.SerializeObject(resultValueRange.Values), @"[^a-zA-Z0-9_.]+", "", RegexOptions.Compiled); //AlphaNumeric Regex
+            // value like "-3.5" loses its sign. An empty cell (no values) yields an empty string.
+            var cleanResult = Regex.Replace(Newtonsoft.Json.JsonConvert.SerializeObject(resultValueRange.Values ?? new List<IList<object>>()), @"[^a-zA-Z0-9_.]+", "", RegexOptions.Compiled); //AlphaNumeric Regex
 
             await cleanResult.SetVariableValue(engine, v_OutputUserVariableName);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Google.Apis.Sheets.v4.Data;
 using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource;
@@ -153,15 +154,16 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
 
             // Each index is one column deleted in its own request, highest first, so earlier
             // deletions never shift the columns still to go. Indices count from the start of the
-            // fetched values.
+            // fetched values, so the range's first column is added to them.
+            int firstColumn = SheetsHelper.NumberFromSheetsColumn(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), "[A-Za-z]+").Value) - 1;
             foreach (int rowIndex in mergedColumList)
             {
                 DimensionRange rowsDimensionRange = new DimensionRange()
                 {
                     SheetId = sheetId,
                     Dimension = "COLUMNS",
-                    StartIndex = rowIndex,
-                    EndIndex = rowIndex + 1
+                    StartIndex = firstColumn + rowIndex,
+                    EndIndex = firstColumn + rowIndex + 1
                 };
 
                 DeleteDimensionRequest delRows = new DeleteDimensionRequest

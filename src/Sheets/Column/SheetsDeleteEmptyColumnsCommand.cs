@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Google.Apis.Sheets.v4.Data;
 using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource;
@@ -51,8 +52,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
             //Iterate through the results
             var columnIndicies = new List<int>();
             // Counts columns, not rows, since values were read with COLUMNS as the major
-            // dimension.
-            int row = 0;
+            // dimension; it starts at the range's first column, so indices match sheet columns.
+            int row = SheetsHelper.NumberFromSheetsColumn(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), "[A-Za-z]+").Value) - 1;
             foreach (var item in values.Values)
             {
                 // A column with no values in the range comes back as an empty list.
@@ -66,8 +67,6 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
             // Remove them in reverse so they don't effect eachother's column indeces
             columnIndicies.Reverse();
             // One delete request per column; descending order keeps the remaining indices valid.
-            // Indices count from the start of the fetched values, so they match sheet columns when
-            // the range begins at column A.
             foreach (int columnIndex in columnIndicies)
             {
                 DimensionRange columnsDimensionRange = new DimensionRange()

@@ -12,7 +12,7 @@ using RenlaTo.Core.Model.ApplicationModel;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using Google.Apis.Sheets.v4;
 using Google.Apis.Sheets.v4.Data;
-using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource.AppendRequest;
+using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource.UpdateRequest;
 using System.Text.RegularExpressions;
 
 namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
@@ -117,11 +117,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             //Create a value range for append the list of data rows
             valueRange.Values = listOfObjects;
 
-            //Create a append request and set the data to insert as entire 
-            var appendRequest = sheetsInstance.Service.Spreadsheets.Values.Append(valueRange, googleSheetsFile.SpreadsheetId, rangeToSearch);
-            // OVERWRITE writes over the existing cells rather than inserting rows. Append can
-            // still place the data after a table that Sheets detects in the range.
-            appendRequest.InsertDataOption = InsertDataOptionEnum.OVERWRITE;
+            // An update writes over the range's own cells; an append would place the data after
+            // a table that Sheets detects in the range.
+            var appendRequest = sheetsInstance.Service.Spreadsheets.Values.Update(valueRange, googleSheetsFile.SpreadsheetId, rangeToSearch);
             appendRequest.ValueInputOption = ValueInputOptionEnum.USERENTERED;
 
             //Execut the request

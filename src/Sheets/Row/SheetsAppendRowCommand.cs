@@ -51,9 +51,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
 
             Spreadsheet googleSpreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
             // Reading the whole sheet gives the number of rows in use, counted up to the last
-            // filled row.
+            // filled row; an empty sheet comes back without values and starts on row 1.
             var rowValue = sheetsInstance.Service.Spreadsheets.Values.Get(googleSpreadsheet.SpreadsheetId, sheetName).Execute();
-            var size = rowValue.Values.Count;
+            var size = rowValue.Values?.Count ?? 1;
             // The start cell is column A at the last used row, e.g. 7 used rows give "Sheet1!A7".
             // The append call still writes below the data table it finds there.
             var range = sheetName + "!A" + size.ToString();

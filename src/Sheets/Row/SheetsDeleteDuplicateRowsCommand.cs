@@ -91,19 +91,20 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
 
             var dataTable = SheetsHelper.GetRangeToDataTable(getRangeValues, "No");
 
-            // The range must contain a colon, or indexing the second part throws.
-            var startEndRows = inputRangeString.Split(':');
-            // Only the digits are kept, so "B3" gives row 3; a start with no digits, such as a
-            // bare column, makes int.Parse throw.
+            // The range must contain a colon, or indexing the second part throws. The checked
+            // range always has a start row ("A:C" reads as "A1:C").
+            var startEndRows = rangeOne.Substring(rangeOne.LastIndexOf('!') + 1).Split(':');
+            // Only the digits are kept, so "B3" gives row 3.
             var startRow = int.Parse(Regex.Replace(startEndRows[0], "[^\\d]", string.Empty));
-            // An open end like "A2:C" falls back to the number of rows read.
-            var endRow = dataTable.Rows.Count;
-            if (startEndRows[1] != null && startEndRows[1] != "")
+            // An open end like "A2:C" or "A2:" runs to the last row read.
+            var endRow = startRow + dataTable.Rows.Count - 1;
+            if (Regex.IsMatch(startEndRows[1], "\\d"))
                 endRow = int.Parse(Regex.Replace(startEndRows[1], "[^\\d]", string.Empty));
 
             // The start and end row numbers tell the helper where the data sits on the sheet, so
             // it can return indexes for the delete requests.
-            var duplicateIndexes = SheetsHelper.GetDuplicateRowsIndex(dataTable, columnLetter, v_KeepRows, startRow, endRow);
+            var duplicateIndexes = SheetsHelper.GetDuplicateRowsIndex(dataTable, columnLetter, v_KeepRows, startRow, endRow,
+                                                                      SheetsHelper.NumberFromSheetsColumn(Regex.Match(startEndRows[0], "[A-Za-z]+").Value));
 
             // Each delete is sent on its own, so later indexes only stay valid if the helper
             // returns them from the bottom up.

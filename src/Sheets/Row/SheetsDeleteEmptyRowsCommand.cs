@@ -8,6 +8,7 @@ using RenlaTo.Core.Model.ApplicationModel;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource.GetRequest;
@@ -54,15 +55,14 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             var responseValues = request.Execute();
 
             var rowIndexesToDelete = new List<int>();
-            var indexCounter = 0;;
+            // The counter starts at the range's first row, so it matches sheet rows.
+            var indexCounter = int.Parse(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), @"\d+").Value) - 1;
             // A row the API returns with no cells is treated as empty; trailing empty rows are
             // left out of the response and are never seen here.
             foreach(var row in responseValues.Values)
             {
                 if (row.Count == 0) 
                 {
-                    // The counter is relative to the range, so it matches sheet rows only when the
-                    // range starts on the first row.
                     rowIndexesToDelete.Add(indexCounter);
                 }
                 indexCounter++;

@@ -63,8 +63,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Sheet
             var valueRangeObj = sheetsInstance.Service.Spreadsheets.Values.Get(googleSpreadsheet.SpreadsheetId, sheetName + "!" + columnLetter + ":" + columnLetter).Execute();
             
             // The service trims trailing empty rows but keeps gaps, so cells in rows 1, 2 and 5
-            // give 5. An empty column returns no values, and this line then fails.
-            await v_OutputUserVariableName.AssignVariable(engine, valueRangeObj.Values.Count);
+            // give 5. An empty column returns no values, which gives 0.
+            await v_OutputUserVariableName.AssignVariable(engine, valueRangeObj.Values?.Count ?? 0);
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

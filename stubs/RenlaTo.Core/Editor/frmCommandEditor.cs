@@ -39,6 +39,8 @@ namespace RenlaTo.Core.Editor
                 Padding = new Padding(8)
             };
             _okButton = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+            // DialogResult ends only a modal form; shown with Application.Run, OK must close it itself.
+            _okButton.Click += (sender, e) => { if (!Modal) Close(); };
             AcceptButton = _okButton;
         }
 
