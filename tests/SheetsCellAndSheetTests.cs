@@ -60,11 +60,12 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         }
 
         [Theory]
-        [InlineData("A1", "HelloWorld")]
-        [InlineData("B1", "")]
-        public async Task GetCellStripsTheTextAndGivesEmptyForAnEmptyCell(string cell, string expected)
+        [InlineData("A1", "Hello, World!")]
+        [InlineData("B1", "-3.5")]
+        [InlineData("C1", "")]
+        public async Task GetCellGivesTheTextAsReturnedAndEmptyForAnEmptyCell(string cell, string expected)
         {
-            var host = await TestHost.NewSpreadsheet(new object[] { "Hello, World!" });
+            var host = await TestHost.NewSpreadsheet(new object[] { "Hello, World!", "-3.5" });
 
             await host.Run(new SheetsGetCellCommand { v_InstanceName = "vSheets", v_SheetName = Sheet1, v_CellLocation = TestHost.Quote(cell), v_OutputUserVariableName = "vCell" });
 
@@ -176,6 +177,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         [InlineData(nameof(SheetsDeleteSheetCommand))]
         [InlineData(nameof(SheetsGetLastRowIndexCommand))]
         [InlineData(nameof(SheetsRenameSheetCommand))]
+        [InlineData(nameof(SheetsCopySheetCommand))]
         public async Task AnUnknownSheetNameFailsWithAMessageNamingIt(string commandName)
         {
             var host = await TestHost.NewSpreadsheet(new object[] { "a" });
@@ -189,6 +191,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
                 case nameof(SheetsWriteCellCommand): command = new SheetsWriteCellCommand { v_InstanceName = "vSheets", v_SheetName = name, v_CellLocation = "\"A1\"", v_TextToSet = "\"x\"" }; break;
                 case nameof(SheetsDeleteSheetCommand): command = new SheetsDeleteSheetCommand { v_InstanceName = "vSheets", v_SheetName = name }; break;
                 case nameof(SheetsGetLastRowIndexCommand): command = new SheetsGetLastRowIndexCommand { v_InstanceName = "vSheets", v_SheetName = name, v_OutputUserVariableName = "v" }; break;
+                case nameof(SheetsCopySheetCommand):
+                    host.Engine.AddVariable("vFile", new DriveFile { Id = host.Sheets.GoogleSpreadsheet.SpreadsheetId });
+                    command = new SheetsCopySheetCommand { v_InstanceName = "vSheets", v_SheetName = name, v_DriveItem = "vFile" }; break;
                 default: command = new SheetsRenameSheetCommand { v_InstanceName = "vSheets", v_SheetName = name, v_NewSheetName = "\"New\"" }; break;
             }
 
@@ -196,6 +201,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
 
             Assert.Contains("Missing", ex.Message);
             Assert.Equal(new[] { "a" }, host.Read("Sheet1!A:A").Single());
+            Assert.Equal(new[] { "Sheet1" }, SheetNames(host));
         }
     }
 }

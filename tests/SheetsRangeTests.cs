@@ -32,6 +32,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         [Theory]
         [InlineData("\"A1:\"", "Keep First", "k,n,,n,c,n,c", "k,n,,c")]
         [InlineData("\"B1:\"", "Keep Last", "k,n,n,c,n,c", "k,n,c")]
+        [InlineData("\"H1:J2\"", "Keep First", "k,n,,n,c,n,c", "k,n,,n,c,n,c")]
         public async Task DeleteDuplicateColumnsKeepsOneOfEachGroup(string range, string keep, string row, string expected)
         {
             var host = await TestHost.NewSpreadsheet(row.Split(','), row.Split(','));
@@ -39,12 +40,17 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal(expected + "/" + expected, Grid(host));
         }
 
-        [Fact]
-        public async Task DeleteEmptyColumnsDeletesThoseOfARangeStartingAtB()
+        // Trailing empty columns up to a named end are deleted too; an open end checks only the columns returned.
+        [Theory]
+        [InlineData("\"B1:E2\"", "id,name,city,,,zip")]
+        [InlineData("\"B1:G2\"", "id,name,city,zip")]
+        [InlineData("\"F1:G2\"", "id,,name,,city,zip")]
+        [InlineData("\"B1:\"", "id,name,city,zip")]
+        public async Task DeleteEmptyColumnsDeletesTheEmptyColumnsOfTheRange(string range, string expected)
         {
-            var host = await TestHost.NewSpreadsheet(new object[] { "id", "", "name", "", "city" }, new object[] { "1", "", "ann", "", "oslo" });
-            await host.Run(new SheetsDeleteEmptyColumnsCommand { v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = "\"B1:E2\"" });
-            Assert.Equal("id,name,city/1,ann,oslo", Grid(host));
+            var host = await TestHost.NewSpreadsheet(new object[] { "id", "", "name", "", "city", "", "", "zip" });
+            await host.Run(new SheetsDeleteEmptyColumnsCommand { v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = range });
+            Assert.Equal(expected, Grid(host));
         }
 
         [Fact]
@@ -63,15 +69,17 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal("OSLO,oslo,Oslo town,OSLO", Grid(host));
         }
 
-        [Fact]
-        public async Task FillRangeWritesOverTheCellsOfTheRange()
+        [Theory]
+        [InlineData("\"B1:C2\"")]
+        [InlineData("\"b1:c2\"")]
+        public async Task FillRangeWritesOverTheCellsOfTheRange(string range)
         {
             var host = await TestHost.NewSpreadsheet(new object[] { "x", "old", "old" }, new object[] { "y", "old", "old" });
-            await host.Run(new SheetsFillRangeCommand { v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = "\"B1:C2\"", v_TextToSet = "\"7\"" });
+            await host.Run(new SheetsFillRangeCommand { v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = range, v_TextToSet = "\"7\"" });
             Assert.Equal("x,7,7/y,7,7", Grid(host));
         }
 
-        // Job 13: each data type's number format (type and pattern), with the alignment and font.
+        // Job 13: each data type's number format (type and pattern), with the alignment and font; column letters of either case.
         [Theory]
         [InlineData("General", "TEXT", "")]
         [InlineData("Number", "NUMBER", "#,##0.00")]
@@ -86,7 +94,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             var host = await TestHost.NewSpreadsheet(new object[] { "1234.5", "2" });
             await host.Run(new SheetsFormatRangeCommand
             {
-                v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = "\"A1:B1\"", v_DataType = dataType, v_ThousandsSeparator = "Yes", v_DecimalNumbers = "2",
+                v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = "\"a1:B1\"", v_DataType = dataType, v_ThousandsSeparator = "Yes", v_DecimalNumbers = "2",
                 v_DateFormat = "yyyy-mm-dd", v_TimeFormat = "h:mm", v_CustomFormat = "\"0.0;[Red]-0.0\"", v_Alignment = "Right", v_Font = "Arial"
             });
             var request = host.Sheets.Service.Spreadsheets.Get(host.Sheets.GoogleSpreadsheet.SpreadsheetId);
@@ -101,12 +109,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             });
         }
 
-        // Job 14: closed and open ranges, with and without headers; short rows filled with empty cells.
+        // Job 14: closed and open ranges, with and without headers; short rows filled with empty cells; an open range below the data is empty.
         [Theory]
         [InlineData("\"A1:\"", "Yes", "Name|City|Age/Ann,Oslo,30/Bob,,")]
         [InlineData("\"B2:\"", "No", "Column1|Column2/Oslo,30")]
         [InlineData("\"A2:B3\"", "No", "Column1|Column2/Ann,Oslo/Bob,")]
         [InlineData("\"B1:C2\"", "Yes", "City|Age/Oslo,30")]
+        [InlineData("\"A5:\"", "No", "/")]
         public async Task GetRangeReadsADataTable(string range, string headers, string expected)
         {
             var host = await TestHost.NewSpreadsheet(People[0], People[1], new object[] { "Bob" });
@@ -142,12 +151,17 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal(expected, Grid(host));
         }
 
-        [Fact]
-        public async Task DeleteEmptyRowsDeletesThoseOfARangeStartingOnRow3()
+        // Trailing empty rows up to a named end are deleted too; an open end checks only the rows returned.
+        [Theory]
+        [InlineData("\"A3:C6\"", "Name/Ann/Bob/Cy//Dan")]
+        [InlineData("\"A3:C7\"", "Name/Ann/Bob/Cy/Dan")]
+        [InlineData("\"A7:C7\"", "Name/Ann//Bob//Cy/Dan")]
+        [InlineData("\"A3:\"", "Name/Ann/Bob/Cy/Dan")]
+        public async Task DeleteEmptyRowsDeletesTheEmptyRowsOfTheRange(string range, string expected)
         {
-            var host = await TestHost.NewSpreadsheet(People[0], People[1], new object[0], People[2], new object[0], People[4]);
-            await host.Run(new SheetsDeleteEmptyRowsCommand { v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = "\"A3:C6\"" });
-            Assert.Equal("Name,City,Age/Ann,Oslo,30/Bob,Rome,40/Cy,Oslo,50", Grid(host));
+            var host = await TestHost.NewSpreadsheet(new object[] { "Name" }, new object[] { "Ann" }, new object[0], new object[] { "Bob" }, new object[0], new object[] { "Cy" }, new object[0], new object[] { "Dan" });
+            await host.Run(new SheetsDeleteEmptyRowsCommand { v_InstanceName = "vSheets", v_SheetName = Sheet, v_Range = range });
+            Assert.Equal(expected, Grid(host));
         }
 
         // Job 18: a list is deleted from the bottom up, so each number names the row it had before.

@@ -9,13 +9,11 @@ using RenlaTo.Core.Model.ApplicationModel;
 using RenlaTo.Core.Utilities.CommonUtilities;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using System.Text.RegularExpressions;
 
 namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
 {
     /// <summary>
-    /// Reads one cell and stores it as a text variable; the stored value is stripped down to
-    /// letters, digits, underscores and dots.
+    /// Reads one cell and stores its text, as the service returns it, in a text variable.
     /// </summary>
     [Serializable]
     [Category("Google Workspace Commands\\Sheets\\Cell")]
@@ -54,10 +52,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
             var range = sheetName + "!" + cellLocation;
 
             var resultValueRange = SheetsHelper.GetValuesRequest(instance.Service, googleSpreadsheet.SpreadsheetId, range, SpreadsheetsResource.ValuesResource.GetRequest.MajorDimensionEnum.ROWS);
-            // The values are serialized to JSON and then every character outside a-z, A-Z, 0-9,
-            // underscore and dot is removed, so [["Hello, World"]] becomes "HelloWorld" and a
-            // value like "-3.5" loses its sign. An empty cell (no values) yields an empty string.
-            var cleanResult = Regex.Replace(Newtonsoft.Json.JsonConvert.SerializeObject(resultValueRange.Values ?? new List<IList<object>>()), @"[^a-zA-Z0-9_.]+", "", RegexOptions.Compiled); //AlphaNumeric Regex
+            // The first value of the answer is the cell's text; an empty cell (no values) yields an
+            // empty string.
+            var cleanResult = resultValueRange.Values?.FirstOrDefault()?.FirstOrDefault()?.ToString() ?? string.Empty;
 
             await cleanResult.SetVariableValue(engine, v_OutputUserVariableName);
         }

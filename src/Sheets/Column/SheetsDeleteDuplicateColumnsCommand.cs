@@ -65,7 +65,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
             // compared as a whole sequence.
             valueRequest.MajorDimension = GetRequest.MajorDimensionEnum.COLUMNS;
 
-            var values = valueRequest.Execute().Values;
+            var values = valueRequest.Execute().Values ?? new List<IList<object>>();
 
             var indicesList = new List<List<int>>();
             // Pairwise compare: for each column i, collect i and every j equal to it. With columns

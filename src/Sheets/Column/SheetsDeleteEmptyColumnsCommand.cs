@@ -54,7 +54,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
             // Counts columns, not rows, since values were read with COLUMNS as the major
             // dimension; it starts at the range's first column, so indices match sheet columns.
             int row = SheetsHelper.NumberFromSheetsColumn(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), "[A-Za-z]+").Value) - 1;
-            foreach (var item in values.Values)
+            foreach (var item in values.Values ?? new List<IList<object>>())
             {
                 // A column with no values in the range comes back as an empty list.
                 if (item.Count == 0)
@@ -63,6 +63,11 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
                 }
                 row++;
             }
+            // Trailing empty columns are left out of the response, so the columns after the last
+            // one returned, up to a last column the range names, are empty too.
+            var lastColumn = Regex.Match(rangeValue.Split(':').Last(), "[A-Za-z]+");
+            for (; lastColumn.Success && row < SheetsHelper.NumberFromSheetsColumn(lastColumn.Value); row++)
+                columnIndicies.Add(row);
 
             // Remove them in reverse so they don't effect eachother's column indeces
             columnIndicies.Reverse();

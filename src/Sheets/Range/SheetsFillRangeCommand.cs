@@ -62,7 +62,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             string[] rangesplit = inputRangeString.Split(':');
 
             //Regex to parse alphabet only to get column names
-            var firstColumn = Regex.Replace(rangesplit[0], @"[^A-Z]+", string.Empty);
+            var firstColumn = Regex.Replace(rangesplit[0], @"[^A-Za-z]+", string.Empty);
 
             //Regex to parse integers only to get row numbers
             int firstRow = int.Parse(Regex.Match(rangesplit[0], @"\d+").Value);
@@ -74,9 +74,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             //If a range exist then parse the second string for the end of range
             if (rangesplit.Length == 2 && rangesplit[1] != "")
             {
-                // Only capitals A to Z are kept, so a lower-case column such as "b2" comes out as
-                // an empty column name.
-                lastColumn = Regex.Replace(rangesplit[1], @"[^A-Z]+", string.Empty);
+                lastColumn = Regex.Replace(rangesplit[1], @"[^A-Za-z]+", string.Empty);
                 // int.Parse throws when the end part holds no digits, so an open end like "A1:C"
                 // fails here.
                 lastRow = int.Parse(Regex.Match(rangesplit[1], @"\d+").Value);

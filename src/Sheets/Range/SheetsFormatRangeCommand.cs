@@ -154,22 +154,21 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             string[] rangesplit = rangeToSearch.Split(':');
 
             //Regex to parse alphabet only to get column names
-            int firstCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[0], @"[^A-Z]+", string.Empty));
+            int firstCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[0], @"[^A-Za-z]+", string.Empty));
 
             //Regex to parse integers only to get row numbers
             int firstRow = int.Parse(Regex.Match(rangesplit[0], @"\d+").Value);
 
             //Set the index for the last cell of the range
-            int lastCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[0], @"[^A-Z]+", string.Empty));
+            int lastCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[0], @"[^A-Za-z]+", string.Empty));
             // The end defaults to the start cell, so a range without a second part formats one
             // cell.
             int lastRow = int.Parse(Regex.Match(rangesplit[0], @"\d+").Value);
 
             if (rangesplit.Length == 2 && rangesplit[1] != "")
             {
-                // The same rules apply as at the start cell: only capitals count, and the end part
-                // must contain digits or int.Parse throws.
-                lastCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[1], @"[^A-Z]+", string.Empty));
+                // The end part must contain digits or int.Parse throws.
+                lastCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[1], @"[^A-Za-z]+", string.Empty));
                 lastRow = int.Parse(Regex.Match(rangesplit[1], @"\d+").Value);
             }
 

@@ -57,9 +57,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             var rowIndexesToDelete = new List<int>();
             // The counter starts at the range's first row, so it matches sheet rows.
             var indexCounter = int.Parse(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), @"\d+").Value) - 1;
-            // A row the API returns with no cells is treated as empty; trailing empty rows are
-            // left out of the response and are never seen here.
-            foreach(var row in responseValues.Values)
+            // A row the API returns with no cells is treated as empty.
+            foreach(var row in responseValues.Values ?? new List<IList<object>>())
             {
                 if (row.Count == 0) 
                 {
@@ -67,6 +66,11 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
                 }
                 indexCounter++;
             }
+            // Trailing empty rows are left out of the response, so the rows after the last one
+            // returned, up to a last row the range names, are empty too.
+            var lastRow = Regex.Match(range.Substring(range.LastIndexOf('!') + 1).Split(':').Last(), @"\d+");
+            for (; lastRow.Success && indexCounter < int.Parse(lastRow.Value); indexCounter++)
+                rowIndexesToDelete.Add(indexCounter);
             //reverse list to ensure index to delete is not changed
             rowIndexesToDelete.Reverse();
       

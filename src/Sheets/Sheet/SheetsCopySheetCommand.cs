@@ -50,18 +50,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Sheet
             // The value must be a Drive file whose id names a spreadsheet the session can write
             // to.
             var googleSpreadsheetFile = (File)await v_DriveItem.EvaluateCode(engine);
-            // Starts at 0, so a title with no match sends sheet id 0, which is the id the service
-            // usually gives the first sheet.
-            int? sheetId = 0;
-
-            // Every sheet is checked, so when titles repeat the last match wins.
-            foreach (var sheet in googleSpreadsheet.Sheets)
-            {
-                if (sheet.Properties.Title == sheetName)
-                {
-                    sheetId = sheet.Properties.SheetId;
-                }
-            }
+            // An unknown title is refused with a message that names it.
+            int? sheetId = SheetsHelper.GetSheetId(googleSpreadsheet, sheetName);
 
             var copySheetRequest = new CopySheetToAnotherSpreadsheetRequest() { DestinationSpreadsheetId = googleSpreadsheetFile.Id };
             // The copy goes to the destination spreadsheet, not to the one held by the session.

@@ -12,8 +12,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library.BaseClass.Sheets
     {
         [Required]
         [DisplayName("Range")]
-        [Description("Enter the location of the range; leave the end open (\"B3:\") to run to the last filled cell.")]
-        [SampleUsage("\"A1:B10\" || \"A1:\" || vRange")]
+        [Description("Enter the location of the range in A1 notation.")]
+        [SampleUsage("\"A1:B10\" || vRange")]
         [Remarks("")]
         [Editor("VariableHelper", typeof(UIHelperType))]
         [CompatibleTypes(new Type[] { typeof(string) })]
