@@ -115,7 +115,7 @@ namespace Example
             property.SetValue(command, value);
         }
 
-        /// <summary>A string, int, double, bool, list of strings or of ints, {"MimeMessage": "file.eml"} or {"DriveFile": "id"}.</summary>
+        /// <summary>A string, int, double, bool, list of strings or of ints, {"MimeMessage": "file.eml"}, {"DriveFile": "id"} or {"DataRow": {"Column": "value"}} (the row of a one-row table).</summary>
         private static object ToValue(JProperty variable, string folder)
         {
             var token = variable.Value;
@@ -137,9 +137,16 @@ namespace Example
                         return MimeKit.MimeMessage.Load(Path.Combine(folder, (string)token["MimeMessage"]));
                     if (token["DriveFile"] != null)
                         return new Google.Apis.Drive.v3.Data.File { Id = (string)token["DriveFile"] };
+                    if (token["DataRow"] is JObject cells)
+                    {
+                        var table = new DataTable();
+                        foreach (var cell in cells.Properties())
+                            table.Columns.Add(cell.Name);
+                        return table.Rows.Add(cells.Properties().Select(cell => (object)cell.Value.ToString()).ToArray());
+                    }
                     break;
             }
-            throw new Exception($"Variable '{variable.Name}': {token.ToString(Formatting.None)} is not a string, int, double, bool, list of strings or ints, MimeMessage or DriveFile.");
+            throw new Exception($"Variable '{variable.Name}': {token.ToString(Formatting.None)} is not a string, int, double, bool, list of strings or ints, MimeMessage, DriveFile or DataRow.");
         }
 
         private static void Print(string name, object value)

@@ -26,8 +26,8 @@ namespace Google.Apis.Sheets.v4
 
             /// <summary>
             /// The values of a range, by rows or by columns, leaving out trailing empty cells and lines (Values is null
-            /// when the range holds none). The answer's Range is sheet-qualified; for a whole sheet it runs from A1 to
-            /// the last filled cell.
+            /// when the range holds none). The answer's Range is the requested range, sheet-qualified, with an open or
+            /// whole part bounded by the sheet's grid ("Sheet1" gives "Sheet1!A1:Z1000").
             /// </summary>
             public class GetRequest : SheetsRequest<ValueRange>
             {
@@ -60,11 +60,7 @@ namespace Google.Apis.Sheets.v4
                     var range = A1Range.Parse(spreadsheet, Range);
                     var sheet = range.Sheet;
                     var (filledRows, filledColumns) = Grid.Extent(sheet);
-                    int row, column, endRow, endColumn;
-                    if (range.WholeSheet && filledRows > 0)
-                        (row, column, endRow, endColumn) = (0, 0, filledRows - 1, filledColumns - 1);
-                    else
-                        (row, column, endRow, endColumn) = range.WithinGrid();
+                    var (row, column, endRow, endColumn) = range.WithinGrid();
 
                     bool byColumns = MajorDimension == MajorDimensionEnum.COLUMNS;
                     var render = ValueRenderOption ?? ValueRenderOptionEnum.FORMATTEDVALUE;
@@ -83,9 +79,7 @@ namespace Google.Apis.Sheets.v4
 
                     return new ValueRange
                     {
-                        Range = range.WholeSheet && filledRows > 0
-                            ? A1Range.Quote(sheet.Properties.Title) + "!A1:" + A1Range.ColumnName(endColumn) + (endRow + 1)
-                            : A1Range.Format(sheet, row, column, endRow, endColumn),
+                        Range = A1Range.Format(sheet, row, column, endRow, endColumn),
                         MajorDimension = byColumns ? "COLUMNS" : "ROWS",
                         Values = lines.Count == 0 ? null : lines
                     };

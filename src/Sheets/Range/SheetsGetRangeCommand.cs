@@ -66,19 +66,19 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             //Get the sheet information
             var googleSheetsFile = ((SpreadsheetsResource.GetRequest)sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId)).Execute();
 
-            // Reading the whole sheet returns the used range, which gives the last filled cell for
-            // open ranges.
+            // Reading the whole sheet returns the sheet's whole grid, which gives the end for open
+            // ranges.
             string inputRange = string.Empty,
                 range = SheetsHelper.GetValuesRequest(sheetsInstance.Service, googleSheetsFile.SpreadsheetId, sheetName, MajorDimensionEnum.ROWS).Range;
 
             //If input range does not have an end integer, get values like "A:"
             if (inputRangeString.Split(':').Length == 2 && inputRangeString.Split(':')[1] == "")
             {
-                // Dropping the sheet prefix leaves something like "A1:F20". Its end cell replaces
-                // the open end, so "B3:" becomes "B3:F20".
+                // Dropping the sheet prefix leaves something like "A1:Z1000". Its end cell replaces
+                // the open end, so "B3:" becomes "B3:Z1000".
                 string[] rangeSplit = range.Replace(sheetName + "!", string.Empty).Split(':');
-                // If the used range has no colon, rangeSplit has only one element and the next
-                // line throws.
+                // If the grid is one cell, the range has no colon, rangeSplit has only one element
+                // and the next line throws.
                 rangeSplit[0] = inputRangeString.Replace(":", string.Empty);
                 inputRange = rangeSplit[0] + ":" + rangeSplit[1];
             }
