@@ -68,7 +68,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             }
             // Trailing empty rows are left out of the response, so the rows after the last one
             // returned, up to a last row the range names, are empty too.
-            var lastRow = Regex.Match(range.Substring(range.LastIndexOf('!') + 1).Split(':').Last(), @"\d+");
+            var lastRow = Regex.Match(inputRangeString.Split(':').Last(), @"\d+");
             for (; lastRow.Success && indexCounter < int.Parse(lastRow.Value); indexCounter++)
                 rowIndexesToDelete.Add(indexCounter);
             //reverse list to ensure index to delete is not changed
