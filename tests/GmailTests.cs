@@ -157,11 +157,12 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         [Fact]
         public void MimeMessageGoesToGmailAndBack()
         {
-            var message = GmailHelper.ConvertMimeMessageToMessage(Load(Eml("src", "Report", TextAndHtml)));
+            var message = GmailHelper.ConvertMimeMessageToMessage(Load(Eml("src", "Report >>> ???", TextAndHtml)));
+            Assert.Matches("^[A-Za-z0-9_=-]+$", message.Raw);
 
             var back = GmailHelper.ConvertFromMessageToMimeMessage(Gmail.Users.Messages.Send(message, "me").Execute(), Gmail);
 
-            Assert.Equal("Report", back.Subject);
+            Assert.Equal("Report >>> ???", back.Subject);
             Assert.Equal("Plain text", back.TextBody.TrimEnd());
             Assert.Equal("<p>Html text</p>", back.HtmlBody.TrimEnd());
             Assert.Equal(new[] { "notes.txt", "data.bin" }, back.Attachments.OfType<MimePart>().Select(a => a.FileName));

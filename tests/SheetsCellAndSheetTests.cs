@@ -53,10 +53,12 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             host.Sheets.Service.Spreadsheets.BatchUpdate(new BatchUpdateSpreadsheetRequest { Requests = new List<Request> { new Request { RepeatCell = paint } } }, host.Sheets.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             await host.Run(new SheetsGetCellColorCommand { v_InstanceName = "vSheets", v_SheetName = Sheet1, v_CellLocation = "\"B1\"", v_OutputUserVariableName = "vColor" },
-                           new SheetsGetCellColorCommand { v_InstanceName = "vSheets", v_SheetName = Sheet1, v_CellLocation = "\"A1\"", v_OutputUserVariableName = "vPlain" });
+                           new SheetsGetCellColorCommand { v_InstanceName = "vSheets", v_SheetName = Sheet1, v_CellLocation = "\"A1\"", v_OutputUserVariableName = "vPlain" },
+                           new SheetsGetCellColorCommand { v_InstanceName = "vSheets", v_SheetName = Sheet1, v_CellLocation = "\"D9\"", v_OutputUserVariableName = "vEmpty" });
 
             Assert.Equal(DrawingColor.FromArgb(a, r, g, b), (DrawingColor)host["vColor"]);
             Assert.Equal(DrawingColor.FromArgb(255, 255, 255, 255), (DrawingColor)host["vPlain"]);
+            Assert.Equal(DrawingColor.FromArgb(255, 255, 255, 255), (DrawingColor)host["vEmpty"]);
         }
 
         [Theory]

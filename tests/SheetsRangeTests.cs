@@ -144,6 +144,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         [InlineData("\"A:C\"", "", "Keep Last", "Name,City,Age/Ann,Oslo,30/Cy,Oslo,50/Bob,Rome,40")]
         [InlineData("\"A2:C5\"", "\"B\"", "Keep Last", "Name,City,Age/Bob,Rome,40/Cy,Oslo,50/Bob,Rome,40")]
         [InlineData("\"B2:C\"", "\"C\"", "Keep First", "Name,City,Age/Ann,Oslo,30/Bob,Rome,40/Cy,Oslo,50")]
+        [InlineData("\"A4\"", "", "Keep First", "Name,City,Age/Ann,Oslo,30/Bob,Rome,40/Ann,Oslo,30/Cy,Oslo,50/Bob,Rome,40")]
         public async Task DeleteDuplicateRowsKeepsOneOfEachGroup(string range, string column, string keep, string expected)
         {
             var host = await TestHost.NewSpreadsheet(People);

@@ -44,7 +44,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             var slides = host.Presentation.Slides;
             Assert.Equal(4, slides.Count);
             Assert.Equal((string)host["vId"], slides[expected].ObjectId);
-            Assert.Equal(placeholders, string.Join(" ", slides[expected].PageElements.Select(e => e.Shape.Placeholder.Type)));
+            Assert.Equal(placeholders, string.Join(" ", (slides[expected].PageElements ?? new List<PageElement>()).Select(e => e.Shape.Placeholder.Type)));
             Assert.Equal(ids, slides.Where((s, i) => i != expected).Select(s => s.ObjectId));
         }
 
@@ -62,7 +62,19 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
 
             counts[target] = 0;
             Assert.Equal(ids, host.Presentation.Slides.Select(s => s.ObjectId));
-            Assert.Equal(counts, host.Presentation.Slides.Select(s => s.PageElements.Count));
+            Assert.Equal(counts, host.Presentation.Slides.Select(s => s.PageElements?.Count ?? 0));
+        }
+
+        // The service leaves out an empty slide list and an empty element list.
+        [Fact]
+        public async Task AddSlideLastAndClearSlideWorkOnAPresentationWithNoSlides()
+        {
+            var host = await OpenHandMade("{ 'presentationId': 'ID', 'title': 'Empty' }");
+
+            await host.Run(new SlidesAddSlideCommand { v_InstanceName = "vSlides", v_SlideLocation = "Last", v_SlideLayout = "Blank", v_OutputUserVariableName = "vId" },
+                new SlidesClearSlideCommand { v_InstanceName = "vSlides", v_SlideLocation = "Last" });
+
+            Assert.Equal((string)host["vId"], host.Presentation.Slides.Single().ObjectId);
         }
 
         [Theory]
@@ -147,7 +159,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             var ex = await Assert.ThrowsAnyAsync<Exception>(() => host.Run(command));
 
             Assert.StartsWith("No slide found in the presentation", ex.Message);
-            Assert.Empty(host.Presentation.Slides);
+            Assert.Null(host.Presentation.Slides);
         }
     }
 }

@@ -194,8 +194,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
             using (var memoryStream = new MemoryStream())
             {
                 mimeMessage.WriteTo(memoryStream);
-                // Standard base64 of the full serialized MIME message goes into Raw for sending.
-                var rawString = Convert.ToBase64String(memoryStream.ToArray(), 0, (int)memoryStream.Length);
+                // URL-safe base64 of the full serialized MIME message goes into Raw for sending.
+                var rawString = Convert.ToBase64String(memoryStream.ToArray(), 0, (int)memoryStream.Length).Replace('+', '-').Replace('/', '_');
                 message = new Google.Apis.Gmail.v1.Data.Message
                 {
                     Raw = rawString

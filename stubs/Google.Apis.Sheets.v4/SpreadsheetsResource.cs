@@ -56,7 +56,8 @@ namespace Google.Apis.Sheets.v4
         /// <summary>
         /// The spreadsheet with its sheets' properties; with Ranges only the sheets they name. With IncludeGridData
         /// each sheet also has one block of cells per range (its cells from A1 to the last filled or formatted one
-        /// when no range, or a whole sheet, is given), every cell with its EffectiveFormat.
+        /// when no range, or a whole sheet, is given), every cell with its EffectiveFormat; trailing cells and rows
+        /// with no value and no format are left out, so a block of only such cells has no RowData.
         /// </summary>
         public class GetRequest : SheetsRequest<Spreadsheet>
         {
@@ -107,20 +108,27 @@ namespace Google.Apis.Sheets.v4
             static GridData Block(Sheet sheet, int row, int column, int endRow, int endColumn)
             {
                 var rows = new List<RowData>();
+                int rowsUsed = 0;
                 for (int r = row; r <= endRow; r++)
                 {
                     var cells = new List<CellData>();
+                    int cellsUsed = 0;
                     for (int c = column; c <= endColumn; c++)
                     {
-                        var cell = StubData.Copy(Grid.Get(sheet, r, c)) ?? new CellData();
+                        var source = Grid.Get(sheet, r, c);
+                        if (Grid.HasValue(source) || source?.UserEnteredFormat != null || source?.EffectiveFormat != null) cellsUsed = c - column + 1;
+                        var cell = StubData.Copy(source) ?? new CellData();
                         cell.FormattedValue = Grid.HasValue(cell) ? Grid.Text(cell) : null;
                         cell.EffectiveFormat = cell.EffectiveFormat ?? Grid.Effective(cell.UserEnteredFormat);
                         cell.EffectiveFormat.BackgroundColor = cell.EffectiveFormat.BackgroundColor ?? Grid.Effective(null).BackgroundColor;
                         cells.Add(cell);
                     }
-                    rows.Add(new RowData { Values = cells });
+                    cells.RemoveRange(cellsUsed, cells.Count - cellsUsed);
+                    rows.Add(new RowData { Values = cells.Count == 0 ? null : cells });
+                    if (cells.Count > 0) rowsUsed = rows.Count;
                 }
-                return new GridData { StartRow = row, StartColumn = column, RowData = rows };
+                rows.RemoveRange(rowsUsed, rows.Count - rowsUsed);
+                return new GridData { StartRow = row, StartColumn = column, RowData = rows.Count == 0 ? null : rows };
             }
         }
 

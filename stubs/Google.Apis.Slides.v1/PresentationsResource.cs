@@ -39,14 +39,14 @@ namespace Google.Apis.Slides.v1
             }
         }
 
-        /// <summary>Reads a stored presentation; 404 when there is none.</summary>
+        /// <summary>Reads a stored presentation, empty lists left out; 404 when there is none.</summary>
         public class GetRequest
         {
             public GetRequest(SlidesService service, string presentationId) { Service = service; PresentationId = presentationId; }
             public SlidesService Service { get; }
             public virtual string PresentationId { get; }
 
-            public virtual Presentation Execute() => SlidesEditor.Load(PresentationId);
+            public virtual Presentation Execute() => SlidesEditor.Answer(SlidesEditor.Load(PresentationId));
         }
 
         /// <summary>Applies the requests in order to a copy and saves it only when every one succeeded.</summary>

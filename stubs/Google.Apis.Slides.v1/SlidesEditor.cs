@@ -63,6 +63,15 @@ namespace Google.Apis.Slides.v1
             return p;
         }
 
+        /// <summary>The presentation as the service answers it: empty slide and element lists are left out (null).</summary>
+        public static Presentation Answer(Presentation p)
+        {
+            foreach (var slide in Slides(p))
+                if (slide.PageElements.Count == 0) slide.PageElements = null;
+            if (p.Slides.Count == 0) p.Slides = null;
+            return p;
+        }
+
         /// <summary>Saves the presentation; empty slide and element lists are kept, so they read back empty.</summary>
         public static void Store(Presentation p)
         {

@@ -53,8 +53,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
             request.IncludeGridData = true;
             var result = request.Execute();
             // Only the first sheet, row and value are read, so a multi-cell location yields the
-            // top-left cell's color.
-            var color = result.Sheets[0].Data[0].RowData[0].Values[0].EffectiveFormat.BackgroundColor;
+            // top-left cell's color. An empty, unformatted cell comes back without row data; its
+            // background is the default white.
+            var color = result.Sheets[0].Data[0].RowData?[0].Values?[0].EffectiveFormat?.BackgroundColor ?? new Google.Apis.Sheets.v4.Data.Color { Red = 1, Green = 1, Blue = 1 };
 
             // The API gives the channels as fractions from 0 to 1; each is scaled to 0-255. Missing
             // colour channels become 0, and a missing alpha means opaque (255), as the API defines it.

@@ -91,14 +91,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
 
             var dataTable = SheetsHelper.GetRangeToDataTable(getRangeValues, "No");
 
-            // The range must contain a colon, or indexing the second part throws. The checked
-            // range always has a start row ("A:C" reads as "A1:C").
+            // The checked range always has a start row ("A:C" reads as "A1:C").
             var startEndRows = rangeOne.Substring(rangeOne.LastIndexOf('!') + 1).Split(':');
             // Only the digits are kept, so "B3" gives row 3.
             var startRow = int.Parse(Regex.Replace(startEndRows[0], "[^\\d]", string.Empty));
-            // An open end like "A2:C" or "A2:" runs to the last row read.
+            // An open end like "A2:C" or "A2:", or a single cell, runs to the last row read.
             var endRow = startRow + dataTable.Rows.Count - 1;
-            if (Regex.IsMatch(startEndRows[1], "\\d"))
+            if (startEndRows.Length == 2 && Regex.IsMatch(startEndRows[1], "\\d"))
                 endRow = int.Parse(Regex.Replace(startEndRows[1], "[^\\d]", string.Empty));
 
             // The start and end row numbers tell the helper where the data sits on the sheet, so

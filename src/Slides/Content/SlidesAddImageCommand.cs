@@ -136,7 +136,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
 
             // Position-based targeting needs at least one slide; the check runs even when the
             // slide is chosen by id.
-            if(presentationSlides.Count == 0)
+            if((presentationSlides?.Count ?? 0) == 0)
             {
                 throw new Exception("No slide found in the presentation to perform action, please use Add Slide Command to add a slide.");
             }

@@ -155,7 +155,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
             var presentationSlides = presentation.Slides;
             // This guard runs even when a slide id is given. Without it, "Last" on an empty deck
             // would compute index 0 and read position -1.
-            if (presentationSlides.Count == 0)
+            if ((presentationSlides?.Count ?? 0) == 0)
                 throw new Exception("No slide found in the presentation to perform action, please use Add Slide Command to add a slide.");
 
             //init objectId

@@ -106,8 +106,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
                     break;
                 case "Last":
                     // Inserting at Count appends; for 3 slides the index is 3, placing the new
-                    // slide after the slide at index 2.
-                    index = presentationSlides.Count();
+                    // slide after the slide at index 2. A presentation with no slides has no list.
+                    index = presentationSlides?.Count() ?? 0;
                     break;
                 default:
                     // Any location other than "First" or "Last" reads the index from the variable;

@@ -75,7 +75,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
             IList<Page> presentationSlides = presentation.Slides;
             // An empty presentation has no slide to clear, and "Last" would otherwise compute
             // index -1.
-            if(presentationSlides.Count() == 0)
+            if((presentationSlides?.Count() ?? 0) == 0)
                 throw new System.Exception("No slide found in the presentation to perform action, please use Add Slide Command to add a slide.");
 
             int index;
@@ -96,7 +96,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
                     break;
             }
 
-            IList<PageElement> slidePageElements = presentationSlides[index].PageElements;
+            // A slide with no elements has no element list.
+            IList<PageElement> slidePageElements = presentationSlides[index].PageElements ?? new List<PageElement>();
             List<Request> requests = new List<Request>();
             // One delete request per element, all sent together in one update.
             foreach (var pageElement in slidePageElements)
@@ -109,8 +110,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
                 requests.Add(request);
             }
 
-            // A slide with no elements produces an empty request list here.
-            SlidesHelper.UpdatePresentationRequest(requests, slidesInstance.Service, slidesInstance.GooglePresentation);
+            // A slide with no elements is already clear, and no update is sent.
+            if (requests.Count > 0)
+                SlidesHelper.UpdatePresentationRequest(requests, slidesInstance.Service, slidesInstance.GooglePresentation);
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

@@ -73,7 +73,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
             var presentation = slidesInstance.Service.Presentations.Get(slidesInstance.GooglePresentation.PresentationId).Execute();
             IList<Page> presentationSlides = presentation.Slides;
             // Rejects an empty presentation before "Last" can compute index -1.
-            if (presentationSlides.Count() == 0)
+            if ((presentationSlides?.Count() ?? 0) == 0)
                 throw new System.Exception("No slide found in the presentation to perform action, please use Add Slide Command to add a slide.");
 
             int index;
