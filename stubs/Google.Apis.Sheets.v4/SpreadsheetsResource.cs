@@ -56,8 +56,8 @@ namespace Google.Apis.Sheets.v4
         /// <summary>
         /// The spreadsheet with its sheets' properties; with Ranges only the sheets they name. With IncludeGridData
         /// each sheet also has one block of cells per range (its cells from A1 to the last filled or formatted one
-        /// when no range, or a whole sheet, is given), every cell with its EffectiveFormat; trailing cells and rows
-        /// with no value and no format are left out, so a block of only such cells has no RowData.
+        /// when no range, or a whole sheet, is given), every cell with its EffectiveFormat; rows and columns past the
+        /// last filled or formatted one are left out, so a block of only such cells has no RowData.
         /// </summary>
         public class GetRequest : SheetsRequest<Spreadsheet>
         {
@@ -102,32 +102,26 @@ namespace Google.Apis.Sheets.v4
             {
                 if (range.WholeSheet) return Filled(range.Sheet);
                 var (row, column, endRow, endColumn) = range.WithinGrid();
-                return (range.Sheet, row, column, endRow, endColumn);
+                var (rows, columns) = Grid.Extent(range.Sheet, withFormats: true);
+                return (range.Sheet, row, column, Math.Min(endRow, rows - 1), Math.Min(endColumn, columns - 1));
             }
 
             static GridData Block(Sheet sheet, int row, int column, int endRow, int endColumn)
             {
                 var rows = new List<RowData>();
-                int rowsUsed = 0;
-                for (int r = row; r <= endRow; r++)
+                for (int r = row; r <= endRow && column <= endColumn; r++)
                 {
                     var cells = new List<CellData>();
-                    int cellsUsed = 0;
                     for (int c = column; c <= endColumn; c++)
                     {
-                        var source = Grid.Get(sheet, r, c);
-                        if (Grid.HasValue(source) || source?.UserEnteredFormat != null || source?.EffectiveFormat != null) cellsUsed = c - column + 1;
-                        var cell = StubData.Copy(source) ?? new CellData();
+                        var cell = StubData.Copy(Grid.Get(sheet, r, c)) ?? new CellData();
                         cell.FormattedValue = Grid.HasValue(cell) ? Grid.Text(cell) : null;
                         cell.EffectiveFormat = cell.EffectiveFormat ?? Grid.Effective(cell.UserEnteredFormat);
                         cell.EffectiveFormat.BackgroundColor = cell.EffectiveFormat.BackgroundColor ?? Grid.Effective(null).BackgroundColor;
                         cells.Add(cell);
                     }
-                    cells.RemoveRange(cellsUsed, cells.Count - cellsUsed);
-                    rows.Add(new RowData { Values = cells.Count == 0 ? null : cells });
-                    if (cells.Count > 0) rowsUsed = rows.Count;
+                    rows.Add(new RowData { Values = cells });
                 }
-                rows.RemoveRange(rowsUsed, rows.Count - rowsUsed);
                 return new GridData { StartRow = row, StartColumn = column, RowData = rows.Count == 0 ? null : rows };
             }
         }
