@@ -94,13 +94,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
             //get parameter values
             var engine = (IAutomationEngineInstance)sender;
 
-            var GoogleWorkspaceAppInstance = (GoogleWorkspaceAppInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
+            var googleWorkspaceAppInstance = (GoogleWorkspaceAppInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
             var vMimeMessageToForward = (MimeMessage)await v_MimeMessage.EvaluateCode(engine);
 
             var gmailService = new GmailService(new BaseClientService.Initializer()
             {
-                HttpClientInitializer = GoogleWorkspaceAppInstance.Credential,
-                ApplicationName = GoogleWorkspaceAppInstance.AppName,
+                HttpClientInitializer = googleWorkspaceAppInstance.Credential,
+                ApplicationName = googleWorkspaceAppInstance.AppName,
             });
 
             MimeMessage message = new MimeMessage();

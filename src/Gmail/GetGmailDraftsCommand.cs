@@ -80,7 +80,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
         {
             //get parameter values
             var engine = (IAutomationEngineInstance)sender;
-            var GoogleWorkspaceAppInstance = (GoogleWorkspaceAppInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
+            var googleWorkspaceAppInstance = (GoogleWorkspaceAppInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
             // The cast needs the expression to evaluate to an int; any other type throws here.
             var vMaxAmount = (int)await v_MaxAmount.EvaluateCode(engine);
 
@@ -90,8 +90,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
 
             var gmailService = new GmailService(new BaseClientService.Initializer()
             {
-                HttpClientInitializer = GoogleWorkspaceAppInstance.Credential,
-                ApplicationName = GoogleWorkspaceAppInstance.AppName,
+                HttpClientInitializer = googleWorkspaceAppInstance.Credential,
+                ApplicationName = googleWorkspaceAppInstance.AppName,
             });
 
             // This is a synchronous network call made inside an async method, so it blocks the
@@ -123,10 +123,10 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
         private LinkLabel CreateDocumentationLinkLabel(ICommandControls commandControls)
         {
             string text = "Gmail Filter Documentation";
-            string styleUrl1 = @"https://support.google.com/mail/answer/7190";
-            string styleUrl2 = @"https://sites.google.com/a/ism.de/apps-learning-center/home/mail/mail-search/advanced-search-operators";
+            string documentationUrl1 = @"https://support.google.com/mail/answer/7190";
+            string documentationUrl2 = @"https://sites.google.com/a/ism.de/apps-learning-center/home/mail/mail-search/advanced-search-operators";
 
-            return commandControls.CreateLinkLabelFor(text, new string[] { styleUrl1, styleUrl2 });
+            return commandControls.CreateLinkLabelFor(text, new string[] { documentationUrl1, documentationUrl2 });
         }
 
         /// <summary>
@@ -145,15 +145,15 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
                 request.Q = filter;
                 request.MaxResults = maxResults;
 
-                var messages = request.Execute();
+                var response = request.Execute();
 
                 // The API omits the Drafts field when nothing matches, so the method returns an
                 // empty list and never null.
-                if (messages != null && messages.Drafts != null)
+                if (response != null && response.Drafts != null)
                 {
                     // Each Draft here carries only ids from the list call; message content needs a
                     // separate Get.
-                    foreach (var draft in messages.Drafts)
+                    foreach (var draft in response.Drafts)
                         drafts.Add(draft);
                 }
 

@@ -66,13 +66,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Gmail
             //get parameter values
             var engine = (IAutomationEngineInstance)sender;
 
-            var GoogleWorkspaceAppInstance = (GoogleWorkspaceAppInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
+            var googleWorkspaceAppInstance = (GoogleWorkspaceAppInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
             var vMimeMessage = (MimeMessage)await v_MimeMessage.EvaluateCode(engine);
 
             var gmailService = new GmailService(new BaseClientService.Initializer()
             {
-                HttpClientInitializer = GoogleWorkspaceAppInstance.Credential,
-                ApplicationName = GoogleWorkspaceAppInstance.AppName,
+                HttpClientInitializer = googleWorkspaceAppInstance.Credential,
+                ApplicationName = googleWorkspaceAppInstance.AppName,
             });
 
             // The Gmail Get call needs a Gmail message id, so this works only when MessageId holds

@@ -112,10 +112,10 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
         /// Converts URL-safe base64 ("-" and "_") back to standard base64 before decoding, then
         /// reads the bytes as UTF-8.
         /// </summary>
-        public static string Base64Decode(string base64Test)
+        public static string Base64Decode(string base64Text)
         {
             string data = string.Empty;
-            data = base64Test.Replace("-", "+");
+            data = base64Text.Replace("-", "+");
             data = data.Replace("_", "/");
             data = data.Replace(" ", "+");
             data = data.TrimEnd('=');
@@ -131,10 +131,10 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
         /// Same conversion as Base64Decode but returns the raw bytes, as needed for attachment
         /// data.
         /// </summary>
-        public static byte[] Base64ToByte(string base64Test)
+        public static byte[] Base64ToByte(string base64Text)
         {
             string data = string.Empty;
-            data = base64Test.Replace("-", "+");
+            data = base64Text.Replace("-", "+");
             data = data.Replace("_", "/");
             data = data.Replace(" ", "+");
             data = data.TrimEnd('=');
@@ -155,12 +155,12 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
 
             if (parts.Count() < 0) { return string.Empty; }
 
-            IList<MessagePart> htmlPart = parts.Where(x => x.MimeType == "text/plain").ToList();
+            IList<MessagePart> plainTextPart = parts.Where(x => x.MimeType == "text/plain").ToList();
             IList<MessagePart> alternativePart = parts.Where(x => x.MimeType == "multipart/alternative").ToList();
 
-            if (htmlPart.Count() > 0)
+            if (plainTextPart.Count() > 0)
             {
-                foreach (var part in htmlPart)
+                foreach (var part in plainTextPart)
                 {
                     if (part.Parts == null)
                     {

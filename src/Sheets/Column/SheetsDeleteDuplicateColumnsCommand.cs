@@ -156,26 +156,26 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
             // deletions never shift the columns still to go. Indices count from the start of the
             // fetched values, so the range's first column is added to them.
             int firstColumn = SheetsHelper.NumberFromSheetsColumn(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), "[A-Za-z]+").Value) - 1;
-            foreach (int rowIndex in mergedColumList)
+            foreach (int columnIndex in mergedColumList)
             {
-                DimensionRange rowsDimensionRange = new DimensionRange()
+                DimensionRange columnsDimensionRange = new DimensionRange()
                 {
                     SheetId = sheetId,
                     Dimension = "COLUMNS",
-                    StartIndex = firstColumn + rowIndex,
-                    EndIndex = firstColumn + rowIndex + 1
+                    StartIndex = firstColumn + columnIndex,
+                    EndIndex = firstColumn + columnIndex + 1
                 };
 
-                DeleteDimensionRequest delRows = new DeleteDimensionRequest
+                DeleteDimensionRequest delColumns = new DeleteDimensionRequest
                 {
-                    Range = rowsDimensionRange
+                    Range = columnsDimensionRange
                 };
 
-                var deleteRowsRequest = new Request
+                var deleteColumnsRequest = new Request
                 {
-                    DeleteDimension = delRows
+                    DeleteDimension = delColumns
                 };
-                SheetsHelper.UpdateSpreadsheetRequest(deleteRowsRequest, sheetsInstance.Service, googleSpreadsheet);
+                SheetsHelper.UpdateSpreadsheetRequest(deleteColumnsRequest, sheetsInstance.Service, googleSpreadsheet);
             }
         }
 

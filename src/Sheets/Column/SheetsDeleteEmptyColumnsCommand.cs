@@ -51,23 +51,23 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
 
             //Iterate through the results
             var columnIndicies = new List<int>();
-            // Counts columns, not rows, since values were read with COLUMNS as the major
-            // dimension; it starts at the range's first column, so indices match sheet columns.
-            int row = SheetsHelper.NumberFromSheetsColumn(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), "[A-Za-z]+").Value) - 1;
+            // Values were read with COLUMNS as the major dimension; the count starts at the
+            // range's first column, so indices match sheet columns.
+            int column = SheetsHelper.NumberFromSheetsColumn(Regex.Match(range.Substring(range.LastIndexOf('!') + 1), "[A-Za-z]+").Value) - 1;
             foreach (var item in values.Values ?? new List<IList<object>>())
             {
                 // A column with no values in the range comes back as an empty list.
                 if (item.Count == 0)
                 {
-                    columnIndicies.Add(row);
+                    columnIndicies.Add(column);
                 }
-                row++;
+                column++;
             }
             // Trailing empty columns are left out of the response, so the columns after the last
             // one returned, up to a last column the range names, are empty too.
             var lastColumn = Regex.Match(rangeValue.Split(':').Last(), "[A-Za-z]+");
-            for (; lastColumn.Success && row < SheetsHelper.NumberFromSheetsColumn(lastColumn.Value); row++)
-                columnIndicies.Add(row);
+            for (; lastColumn.Success && column < SheetsHelper.NumberFromSheetsColumn(lastColumn.Value); column++)
+                columnIndicies.Add(column);
 
             // Remove them in reverse so they don't effect eachother's column indeces
             columnIndicies.Reverse();

@@ -84,7 +84,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             int lastCol = SheetsHelper.NumberFromSheetsColumn(lastColumn);
 
             //Validate the entered range
-            string rangeToSearch = SheetsHelper.ValidateRange(sheetName, firstColumn + firstRow.ToString() + ":" + lastColumn + lastRow.ToString());
+            string rangeToFill = SheetsHelper.ValidateRange(sheetName, firstColumn + firstRow.ToString() + ":" + lastColumn + lastRow.ToString());
 
             //Create a list to hold the rows to input within the range
             List<IList<object>> listOfObjects = new List<IList<object>>();
@@ -112,16 +112,16 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             }
 
             var valueRange = new ValueRange();
-            //Create a value range for append the list of data rows
+            //Create a value range for the list of data rows
             valueRange.Values = listOfObjects;
 
             // An update writes over the range's own cells; an append would place the data after
             // a table that Sheets detects in the range.
-            var appendRequest = sheetsInstance.Service.Spreadsheets.Values.Update(valueRange, googleSheetsFile.SpreadsheetId, rangeToSearch);
-            appendRequest.ValueInputOption = ValueInputOptionEnum.USERENTERED;
+            var updateRequest = sheetsInstance.Service.Spreadsheets.Values.Update(valueRange, googleSheetsFile.SpreadsheetId, rangeToFill);
+            updateRequest.ValueInputOption = ValueInputOptionEnum.USERENTERED;
 
             //Execut the request
-            await appendRequest.ExecuteAsync();
+            await updateRequest.ExecuteAsync();
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

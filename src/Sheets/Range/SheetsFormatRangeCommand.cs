@@ -142,7 +142,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
 
             //Evaluate input strings
             var sheetName = (string)await v_SheetName.EvaluateCode(engine);
-            string rangeToSearch = (string)await v_Range.EvaluateCode(engine);
+            string rangeToFormat = (string)await v_Range.EvaluateCode(engine);
 
             //Get the sheet information
             var googleSheetsFile = ((SpreadsheetsResource.GetRequest)sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId)).Execute();
@@ -151,7 +151,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             int? sheetId = SheetsHelper.GetSheetId(googleSheetsFile, sheetName);
 
             //Split the range at the colon
-            string[] rangesplit = rangeToSearch.Split(':');
+            string[] rangesplit = rangeToFormat.Split(':');
 
             //Regex to parse alphabet only to get column names
             int firstCol = SheetsHelper.NumberFromSheetsColumn(Regex.Replace(rangesplit[0], @"[^A-Za-z]+", string.Empty));

@@ -47,7 +47,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             var sheetsInstance = (OBSheetsInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
             var sheetName = (string)await v_SheetName.EvaluateCode(engine);
             // The value may be a DataRow or a List<string>; anything else produces an empty row.
-            var newRoww = await v_RowToSet.EvaluateCode(engine);
+            var newRow = await v_RowToSet.EvaluateCode(engine);
 
             Spreadsheet googleSpreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
             // Reading the whole sheet gives the number of rows in use, counted up to the last
@@ -61,18 +61,18 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             valueRange.Values = new List<IList<object>>();
             var valueRow = new List<Object>();
 
-            if (newRoww != null && newRoww is DataRow)
+            if (newRow != null && newRow is DataRow)
             {
-                foreach (var item in ((DataRow)newRoww).ItemArray)
+                foreach (var item in ((DataRow)newRow).ItemArray)
                 {
                     // Each cell is converted to text, so numbers and dates go in as their string
                     // form.
-                    valueRow.Add(((string)item.ToString()));
+                    valueRow.Add(item.ToString());
                 }
             }
-            else if (newRoww != null && newRoww is List<string>)
+            else if (newRow != null && newRow is List<string>)
             {
-                valueRow.AddRange((List<string>)newRoww);
+                valueRow.AddRange((List<string>)newRow);
             }
 
             valueRange.Values.Add(valueRow);

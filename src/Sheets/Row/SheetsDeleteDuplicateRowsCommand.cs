@@ -65,21 +65,21 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
         {
             var engine = (IAutomationEngineInstance)sender;
 
-            var instanceName = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
+            var sheetsInstance = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
             var sheetName = (string)await VariableMethods.EvaluateCode(this.v_SheetName, engine);
             var inputRangeString = (string)await VariableMethods.EvaluateCode(this.v_Range, engine);
 
             //get selected spreadsheet
-            var googleSpreadsheet = instanceName.Service.Spreadsheets.Get(instanceName.GoogleSpreadsheet.SpreadsheetId).Execute();
+            var googleSpreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             var sheetId = SheetsHelper.GetSheetId(googleSpreadsheet, sheetName);
 
             // Builds the sheet-qualified A1 range used for reading values.
-            var rangeOne = SheetsHelper.ValidateRange(sheetName, inputRangeString);
+            var qualifiedRange = SheetsHelper.ValidateRange(sheetName, inputRangeString);
 
-            var serializedContent = JsonConvert.SerializeObject(SheetsHelper.GetValuesRequest(instanceName.Service,
+            var serializedContent = JsonConvert.SerializeObject(SheetsHelper.GetValuesRequest(sheetsInstance.Service,
                                                                                             googleSpreadsheet.SpreadsheetId,
-                                                                                            rangeOne,
+                                                                                            qualifiedRange,
                                                                                             MajorDimensionEnum.ROWS).Values);
             // The round trip through JSON turns the API's value lists into plain lists of lists
             // that the table helper accepts.
@@ -92,7 +92,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             var dataTable = SheetsHelper.GetRangeToDataTable(getRangeValues, "No");
 
             // The checked range always has a start row ("A:C" reads as "A1:C").
-            var startEndRows = rangeOne.Substring(rangeOne.LastIndexOf('!') + 1).Split(':');
+            var startEndRows = qualifiedRange.Substring(qualifiedRange.LastIndexOf('!') + 1).Split(':');
             // Only the digits are kept, so "B3" gives row 3.
             var startRow = int.Parse(Regex.Replace(startEndRows[0], "[^\\d]", string.Empty));
             // An open end like "A2:C" or "A2:", or a single cell, runs to the last row read.
@@ -134,7 +134,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
                     DeleteDimension = deleteDimensionReq
                 };
 
-                SheetsHelper.UpdateSpreadsheetRequest(requestObj, instanceName.Service, googleSpreadsheet);
+                SheetsHelper.UpdateSpreadsheetRequest(requestObj, sheetsInstance.Service, googleSpreadsheet);
             }
         }
 

@@ -34,18 +34,18 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
         {
             var engine = (IAutomationEngineInstance)sender;
 
-            var instanceName = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
+            var sheetsInstance = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
             var sheetName = (string)await VariableMethods.EvaluateCode(this.v_SheetName, engine);
             var inputRangeString = (string)await VariableMethods.EvaluateCode(this.v_Range, engine);
 
             //get selected spreadsheet
-            var spreadsheet = instanceName.Service.Spreadsheets.Get(instanceName.GoogleSpreadsheet.SpreadsheetId).Execute();
+            var spreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             var range = SheetsHelper.ValidateRange(sheetName, inputRangeString);
 
             var sheetId = SheetsHelper.GetSheetId(spreadsheet, sheetName);
 
-            var request = instanceName.Service.Spreadsheets.Values.Get(spreadsheet.SpreadsheetId, range);
+            var request = sheetsInstance.Service.Spreadsheets.Values.Get(spreadsheet.SpreadsheetId, range);
             // Formatted values are read so that any cell showing text counts as content.
             request.ValueRenderOption = ValueRenderOptionEnum.FORMATTEDVALUE;
             request.DateTimeRenderOption = DateTimeRenderOptionEnum.SERIALNUMBER;
@@ -99,7 +99,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
                     DeleteDimension = deleteDimensionReq
                 };
 
-                SheetsHelper.UpdateSpreadsheetRequest(requestObj, instanceName.Service, spreadsheet);
+                SheetsHelper.UpdateSpreadsheetRequest(requestObj, sheetsInstance.Service, spreadsheet);
             }
         }
 

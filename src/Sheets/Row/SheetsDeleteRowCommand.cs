@@ -49,13 +49,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
         {
             var engine = (IAutomationEngineInstance)sender;
 
-            var instanceName = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
+            var sheetsInstance = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
             var sheetName = (string)await VariableMethods.EvaluateCode(this.v_SheetName, engine);
             // A single value is read as a one-element list, so one loop handles both forms.
             var rows = await VariableMethods.EvaluateListCode<int>(this.v_RowNumber, engine);
 
             //get selected spreadsheet
-            var spreadsheet = instanceName.Service.Spreadsheets.Get(instanceName.GoogleSpreadsheet.SpreadsheetId).Execute();
+            var spreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             var sheetId = SheetsHelper.GetSheetId(spreadsheet, sheetName);
 
@@ -84,7 +84,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
                     DeleteDimension = deleteDimensionReq
                 };
 
-                SheetsHelper.UpdateSpreadsheetRequest(requestObj, instanceName.Service, spreadsheet);
+                SheetsHelper.UpdateSpreadsheetRequest(requestObj, sheetsInstance.Service, spreadsheet);
             }
         }
 

@@ -47,13 +47,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
         {
             var engine = (IAutomationEngineInstance)sender;
 
-            var instanceName = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
+            var sheetsInstance = (((OBAppInstance)(await VariableMethods.EvaluateCode(this.v_InstanceName, engine))).Value as OBSheetsInstance);
             var sheetName = (string)await VariableMethods.EvaluateCode(this.v_SheetName, engine);
             // A value that is not a boxed int makes this cast throw.
             var row = (int) await VariableMethods.EvaluateCode(this.v_RowNumber, engine);
 
             //get selected spreadsheet
-            var spreadsheet = instanceName.Service.Spreadsheets.Get(instanceName.GoogleSpreadsheet.SpreadsheetId).Execute();
+            var spreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             var sheetId = SheetsHelper.GetSheetId(spreadsheet, sheetName);
 
@@ -79,7 +79,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Row
             };
 
             // A single request is sent, so there is no index-shift ordering to handle here.
-            SheetsHelper.UpdateSpreadsheetRequest(requestObj, instanceName.Service, spreadsheet);
+            SheetsHelper.UpdateSpreadsheetRequest(requestObj, sheetsInstance.Service, spreadsheet);
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

@@ -203,8 +203,8 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
                 }
                 // The slide list is read once, above, so a slide added by another client after the
                 // Get call is not seen here.
-                var _slideToInsertImage = presentationSlides[slideIndex - 1];
-                pageElementProps.PageObjectId = _slideToInsertImage.ObjectId;
+                var _slideToInsertVideo = presentationSlides[slideIndex - 1];
+                pageElementProps.PageObjectId = _slideToInsertVideo.ObjectId;
             }
             else
             {

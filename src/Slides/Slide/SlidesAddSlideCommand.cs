@@ -92,7 +92,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
 
             // The layout text is mapped to a PredefinedLayout by its description, and the enum
             // name is what is sent to the API.
-            var ppSlideLayout = v_SlideLayout.GetValueFromDescription<SlidesHelper.PredefinedLayout>();
+            var slideLayout = v_SlideLayout.GetValueFromDescription<SlidesHelper.PredefinedLayout>();
             var presentationSlides = presentation.Slides;
             // The id is generated here rather than left to the server so it can be returned to the
             // caller without reading the response.
@@ -116,7 +116,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
                     break;
             }
 
-            var layoutReference = new LayoutReference { PredefinedLayout = ppSlideLayout.ToString() };
+            var layoutReference = new LayoutReference { PredefinedLayout = slideLayout.ToString() };
             var requestCreateNewSlide = new CreateSlideRequest
             {
                 InsertionIndex = index,
