@@ -114,8 +114,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
         /// </summary>
         public static string Base64Decode(string base64Text)
         {
-            string data = string.Empty;
-            data = base64Text.Replace("-", "+");
+            string data = base64Text.Replace("-", "+");
             data = data.Replace("_", "/");
             data = data.Replace(" ", "+");
             data = data.TrimEnd('=');
@@ -133,8 +132,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Library
         /// </summary>
         public static byte[] Base64ToByte(string base64Text)
         {
-            string data = string.Empty;
-            data = base64Text.Replace("-", "+");
+            string data = base64Text.Replace("-", "+");
             data = data.Replace("_", "/");
             data = data.Replace(" ", "+");
             data = data.TrimEnd('=');

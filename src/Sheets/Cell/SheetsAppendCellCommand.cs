@@ -60,7 +60,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Cell
                 // The row count is the number of entries returned for A:A; blank cells above the
                 // last value count only up to the last filled row, so with data in A1:A4 the
                 // target is A5.
-                rowCount = sheetsInstance.Service.Spreadsheets.Values.Get(googleSpreadsheet.SpreadsheetId, sheetName + "!A:A").Execute().Values.Count;
+                rowCount = values.Count;
             }
 
             var range = sheetName + "!A" + (rowCount + 1).ToString();

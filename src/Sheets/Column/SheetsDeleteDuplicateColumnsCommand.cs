@@ -55,12 +55,10 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
 
             Spreadsheet googleSpreadsheet = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
             string range = SheetsHelper.ValidateRange(sheetName, rangeValue);
-            GetRequest.ValueRenderOptionEnum valueOutputOption = GetRequest.ValueRenderOptionEnum.FORMATTEDVALUE;
-            GetRequest.DateTimeRenderOptionEnum dateTimeOutputOption = GetRequest.DateTimeRenderOptionEnum.SERIALNUMBER;
             var valueRequest = sheetsInstance.Service.Spreadsheets.Values.Get(
                 googleSpreadsheet.SpreadsheetId, range);
-            valueRequest.ValueRenderOption = (GetRequest.ValueRenderOptionEnum?)valueOutputOption;
-            valueRequest.DateTimeRenderOption = (GetRequest.DateTimeRenderOptionEnum?)dateTimeOutputOption;
+            valueRequest.ValueRenderOption = GetRequest.ValueRenderOptionEnum.FORMATTEDVALUE;
+            valueRequest.DateTimeRenderOption = GetRequest.DateTimeRenderOptionEnum.SERIALNUMBER;
             // Reading by COLUMNS makes each entry of values one column, so values[i] can be
             // compared as a whole sequence.
             valueRequest.MajorDimension = GetRequest.MajorDimensionEnum.COLUMNS;

@@ -39,12 +39,10 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Column
             string range = SheetsHelper.ValidateRange(sheetName, rangeValue);
             var sheetId = SheetsHelper.GetSheetId(googleSpreadsheet, sheetName);
 
-            GetRequest.ValueRenderOptionEnum valueOutputOption = GetRequest.ValueRenderOptionEnum.FORMATTEDVALUE;
-            GetRequest.DateTimeRenderOptionEnum dateTimeOutputOption = GetRequest.DateTimeRenderOptionEnum.SERIALNUMBER;
             var valueRequest = sheetsInstance.Service.Spreadsheets.Values.Get(
                 googleSpreadsheet.SpreadsheetId, range);
-            valueRequest.ValueRenderOption = (GetRequest.ValueRenderOptionEnum?)valueOutputOption;
-            valueRequest.DateTimeRenderOption = (GetRequest.DateTimeRenderOptionEnum?)dateTimeOutputOption;
+            valueRequest.ValueRenderOption = GetRequest.ValueRenderOptionEnum.FORMATTEDVALUE;
+            valueRequest.DateTimeRenderOption = GetRequest.DateTimeRenderOptionEnum.SERIALNUMBER;
             valueRequest.MajorDimension = GetRequest.MajorDimensionEnum.COLUMNS;
 
             var values = valueRequest.Execute();

@@ -55,7 +55,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             var textToSet = (string)await v_TextToSet.EvaluateCode(engine);
 
             //Get the sheet information
-            var googleSheetsFile = ((SpreadsheetsResource.GetRequest)sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId)).Execute();
+            var googleSheetsFile = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             // Only the first two parts of the split are read, so "A1:B2:C3" fills A1:B2. A range
             // without a colon leaves rangesplit with one element and is handled as a single cell.

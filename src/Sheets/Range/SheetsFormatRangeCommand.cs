@@ -145,7 +145,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             string rangeToFormat = (string)await v_Range.EvaluateCode(engine);
 
             //Get the sheet information
-            var googleSheetsFile = ((SpreadsheetsResource.GetRequest)sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId)).Execute();
+            var googleSheetsFile = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             //Get the sheet id of the current sheet
             int? sheetId = SheetsHelper.GetSheetId(googleSheetsFile, sheetName);

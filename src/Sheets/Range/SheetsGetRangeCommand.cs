@@ -64,7 +64,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Sheets.Range
             var inputRangeString = (string)await v_Range.EvaluateCode(engine);
 
             //Get the sheet information
-            var googleSheetsFile = ((SpreadsheetsResource.GetRequest)sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId)).Execute();
+            var googleSheetsFile = sheetsInstance.Service.Spreadsheets.Get(sheetsInstance.GoogleSpreadsheet.SpreadsheetId).Execute();
 
             // Reading the whole sheet returns the sheet's whole grid, which gives the end for open
             // ranges.

@@ -124,8 +124,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
         {
             var engine = (IAutomationEngineInstance)sender;
 
-            var instance = await v_InstanceName.EvaluateCode(engine);
-            var slidesInstance = (OBSlidesInstance)((OBAppInstance)instance).Value;
+            var slidesInstance = (OBSlidesInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
 
             var vTranslateX = (double)await v_TranslateX.EvaluateCode(engine);
             var vTranslateY = (double)await v_TranslateY.EvaluateCode(engine);

@@ -228,7 +228,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Content
 
             //assign output
             if (!string.IsNullOrEmpty(v_OutputUserVariableName))
-                await ((object)objectId).SetVariableValue(engine, v_OutputUserVariableName);
+                await objectId.SetVariableValue(engine, v_OutputUserVariableName);
         }
 
         public override void Render(IfrmCommandEditor editor, ICommandControls commandControls)

@@ -64,10 +64,9 @@ namespace RenlaTo.Commands.GoogleWorkspace.Slides.Slide
         public async override Task RunCommand(object sender)
         {
             var engine = (IAutomationEngineInstance)sender;
-            var instance = await v_InstanceName.EvaluateCode(engine);
             // The evaluated variable must hold an OBAppInstance wrapping an OBSlidesInstance, or
             // these casts throw.
-            var slidesInstance = (OBSlidesInstance)((OBAppInstance)instance).Value;
+            var slidesInstance = (OBSlidesInstance)((OBAppInstance)await v_InstanceName.EvaluateCode(engine)).Value;
 
             // Fetches the current slide list so the slide at the given position can be resolved to
             // its id, which the move request needs.
