@@ -8,7 +8,7 @@ using RenlaTo.Core.Editor;
 namespace RenlaTo.Commands.GoogleWorkspace.Tests
 {
     /// <summary>
-    /// Job 39: the commands in the engine's command editor, as it opens them (Render, then Shown) and
+    /// The commands in the engine's command editor, as it opens them (Render, then Shown) and
     /// as a person fills them in (the inputs write the properties, a dropdown's choice runs its handler).
     /// </summary>
     public class EditorTests

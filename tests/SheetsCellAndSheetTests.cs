@@ -8,7 +8,7 @@ using static Google.Apis.Sheets.v4.SpreadsheetsResource.ValuesResource.GetReques
 
 namespace RenlaTo.Commands.GoogleWorkspace.Tests
 {
-    /// <summary>The Sheets cell jobs (Append Cell, Get Cell Color, Get Cell, Write Cell) and sheet jobs.</summary>
+    /// <summary>The Sheets cell commands (Append Cell, Get Cell Color, Get Cell, Write Cell) and sheet commands.</summary>
     public class SheetsCellAndSheetTests
     {
         const string Sheet1 = "\"Sheet1\"";

@@ -7,7 +7,7 @@ using RenlaTo.Commands.GoogleWorkspace.Sheets.Row;
 
 namespace RenlaTo.Commands.GoogleWorkspace.Tests
 {
-    /// <summary>The column, row, range and replace jobs (8-19) and the SheetsHelper rules they rest on.</summary>
+    /// <summary>The column, row, range and replace commands and the SheetsHelper rules they rest on.</summary>
     public class SheetsRangeTests
     {
         const string Sheet = "\"Sheet1\"";
@@ -28,7 +28,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         static string Table(DataTable table) => string.Join("|", table.Columns.Cast<DataColumn>().Select(c => c.ColumnName)) + "/"
             + string.Join("/", table.Rows.Cast<DataRow>().Select(row => string.Join(",", row.ItemArray)));
 
-        // Jobs 8 and 9: the column deletions count from the range's first column.
+        // The column deletions count from the range's first column.
         [Theory]
         [InlineData("\"A1:\"", "Keep First", "k,n,,n,c,n,c", "k,n,,c")]
         [InlineData("\"B1:\"", "Keep Last", "k,n,n,c,n,c", "k,n,c")]
@@ -79,7 +79,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal("x,7,7/y,7,7", Grid(host));
         }
 
-        // Job 13: each data type's number format (type and pattern), with the alignment and font; column letters of either case.
+        // Each data type's number format (type and pattern), with the alignment and font; column letters of either case.
         [Theory]
         [InlineData("General", "TEXT", "")]
         [InlineData("Number", "NUMBER", "#,##0.00")]
@@ -109,7 +109,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             });
         }
 
-        // Job 14: closed and open ranges, with and without headers; short rows filled with empty cells; an open range below the data is empty.
+        // Closed and open ranges, with and without headers; short rows filled with empty cells; an open range below the data is empty.
         [Theory]
         [InlineData("\"A1:\"", "Yes", "Name|City|Age/Ann,Oslo,30/Bob,,")]
         [InlineData("\"B2:\"", "No", "Column1|Column2/Oslo,30")]
@@ -123,7 +123,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal(expected, Table((DataTable)host["vTable"]));
         }
 
-        // Job 15: a List<string> on an empty sheet starts on row 1; a DataRow goes after the last row.
+        // A List<string> on an empty sheet starts on row 1; a DataRow goes after the last row.
         [Fact]
         public async Task AppendRowAddsAListThenADataRowBelowTheLastRow()
         {
@@ -138,7 +138,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal("Name,City/Ann,30", Grid(host));
         }
 
-        // Job 16: the range may be open or start below row 1 or right of column A; the column letter is the sheet's.
+        // The range may be open or start below row 1 or right of column A; the column letter is the sheet's.
         [Theory]
         [InlineData("\"A2:\"", "", "Keep First", "Name,City,Age/Ann,Oslo,30/Bob,Rome,40/Cy,Oslo,50")]
         [InlineData("\"A:C\"", "", "Keep Last", "Name,City,Age/Ann,Oslo,30/Cy,Oslo,50/Bob,Rome,40")]
@@ -165,7 +165,7 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
             Assert.Equal(expected, Grid(host));
         }
 
-        // Job 18: a list is deleted from the bottom up, so each number names the row it had before.
+        // A list is deleted from the bottom up, so each number names the row it had before.
         [Fact]
         public async Task DeleteRowDeletesAListThenOneRow()
         {

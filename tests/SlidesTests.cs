@@ -147,13 +147,13 @@ namespace RenlaTo.Commands.GoogleWorkspace.Tests
         [InlineData("Delete")]
         [InlineData("Image")]
         [InlineData("Video")]
-        public async Task SlideCommandsSayThereIsNoSlideInAnEmptyPresentation(string job)
+        public async Task SlideCommandsSayThereIsNoSlideInAnEmptyPresentation(string commandName)
         {
             var host = await OpenHandMade("{ 'presentationId': 'ID', 'title': 'Empty' }");
             ScriptCommand command =
-                job == "Clear" ? new SlidesClearSlideCommand { v_InstanceName = "vSlides", v_SlideLocation = "Last" } :
-                job == "Delete" ? new SlidesDeleteSlideCommand { v_InstanceName = "vSlides", v_SlideLocation = "Last" } :
-                job == "Image" ? new SlidesAddImageCommand { v_InstanceName = "vSlides", v_ImageUrl = "\"https://example.com/a.png\"" } :
+                commandName == "Clear" ? new SlidesClearSlideCommand { v_InstanceName = "vSlides", v_SlideLocation = "Last" } :
+                commandName == "Delete" ? new SlidesDeleteSlideCommand { v_InstanceName = "vSlides", v_SlideLocation = "Last" } :
+                commandName == "Image" ? new SlidesAddImageCommand { v_InstanceName = "vSlides", v_ImageUrl = "\"https://example.com/a.png\"" } :
                 (ScriptCommand)new SlidesAddVideoCommand { v_InstanceName = "vSlides", v_VideoId = "\"7U3axjORYZ0\"" };
 
             var ex = await Assert.ThrowsAnyAsync<Exception>(() => host.Run(command));
